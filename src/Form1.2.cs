@@ -419,9 +419,12 @@ namespace vector_cnc
                     MSpt_xlbl.Text = (F[m - 1].figs[F[m - 1].figs.Length - 1].X / 1000.0f).ToString("0.000");
                     MSpt_ylbl.Text = (F[m - 1].figs[F[m - 1].figs.Length - 1].Y / 1000.0f).ToString("0.000");
 
-                    // hover_point is not checked against the figure length here.
-                    Hpt_xlbl.Text = (F[m - 1].figs[hover_point].X / 1000.0f).ToString("0.000");
-                    Hpt_ylbl.Text = (F[m - 1].figs[hover_point].Y / 1000.0f).ToString("0.000");
+                    // The figure may have lost points since the hover was computed.
+                    if (hover_point < F[m - 1].figs.Length)
+                    {
+                        Hpt_xlbl.Text = (F[m - 1].figs[hover_point].X / 1000.0f).ToString("0.000");
+                        Hpt_ylbl.Text = (F[m - 1].figs[hover_point].Y / 1000.0f).ToString("0.000");
+                    }
 
                     pts_count_lbl.Text = F[m - 1].figs.Length.ToString();
 

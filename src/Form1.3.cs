@@ -611,7 +611,8 @@ namespace vector_cnc
 
         /// <summary>
         /// The stack gives the latest snapshot to undo. The queue keeps the oldest snapshot at its
-        /// head, so the history can be cut back to MaxHistory.
+        /// head, so the history can be cut back to MaxHistory; the stack is rebuilt from it oldest
+        /// first, which leaves the newest snapshot on top.
         /// </summary>
         private void SaveStateForUndo()
         {
@@ -624,7 +625,7 @@ namespace vector_cnc
             {
                 undoQueue.Dequeue();
                 undoStack.Clear();
-                foreach (var s in undoQueue.Reverse()) undoStack.Push(s);
+                foreach (var s in undoQueue) undoStack.Push(s);
             }
 
             // A new edit starts a new branch, so any pending redo states are thrown away.
@@ -643,7 +644,7 @@ namespace vector_cnc
             {
                 redoQueue.Dequeue();
                 redoStack.Clear();
-                foreach (var s in redoQueue.Reverse()) redoStack.Push(s);
+                foreach (var s in redoQueue) redoStack.Push(s);
             }
         }
 

@@ -965,16 +965,15 @@ namespace vector_cnc
             //outside
             if (inpos == 0)
             {
-                // With inpos 0 the result is rebuilt from source.figs, taking each X with the Y of
-                // the first point, so every point lies on one horizontal line; the offset ring
-                // built above is discarded.
+                // With inpos 0 (centre line) the result is the open figure itself, point by
+                // point; the offset ring built above is not used.
                 newlist = new List<Point>();
                 n = 0;
                 do
                 {
                     Point s = new Point();
                     s.X = source.figs[n].X;
-                    s.Y = source.figs[0].Y;
+                    s.Y = source.figs[n].Y;
                     newlist.Add(s);
                     n++;
                 } while (n < source.figs.Length);
@@ -984,8 +983,8 @@ namespace vector_cnc
             }
             else
             {
-                // With inpos not 0 on an open figure, result is returned with nothing added, so
-                // the offset ring built above is never returned.
+                // With inpos not 0 on an open figure, the ring built around the line is returned.
+                result.Add(newlist);
                 return result;
             }
         }

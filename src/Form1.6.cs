@@ -287,9 +287,8 @@ namespace vector_cnc
                 return;
             }
 
-            // The comparison is <= 0.1, so a diameter of exactly 0.1 is rejected even though the
-            // message says >= 0.1 is allowed.
-            if (fig.tooldiameter <= 0.1)
+            // A diameter of exactly 0.1 is allowed, as the message says.
+            if (fig.tooldiameter < 0.1)
             {
                 MessageBox.Show("Tool diameter must be >=0.1mm", "Error", MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 return;
@@ -364,9 +363,8 @@ namespace vector_cnc
                             do
                             {
                                 // Coordinates are stored as integers in thousandths of a file
-                                // unit, so 12.3456 becomes 12345; digits beyond the third decimal
-                                // are truncated toward zero, not rounded.
-                                fig.figs[s].X = (int)((float)reader.ReadDouble() * 1000f);
+                                // unit, rounded to the nearest, so a saved point reopens as it was.
+                                fig.figs[s].X = (int)Math.Round(reader.ReadDouble() * 1000.0);
                                 s++;
                             }
                             while (s < pointCount);
@@ -375,7 +373,7 @@ namespace vector_cnc
                             // so the two loops cannot be merged into one pass over (X, Y) pairs.
                             do
                             {
-                                fig.figs[s].Y = (int)((float)reader.ReadDouble() * 1000f);
+                                fig.figs[s].Y = (int)Math.Round(reader.ReadDouble() * 1000.0);
                                 s++;
                             }
                             while (s < pointCount);
@@ -459,9 +457,9 @@ namespace vector_cnc
                 if (frm.ShowDialog(this) == DialogResult.OK)
                 {
                     double toolD = (double)frm.FtoolD;
-                    // The dialog value is multiplied by 2000 rather than the 1000 used for
-                    // coordinates, so a 4 mm entry is passed as 8000.
-                    paths = generate_ofset_path(F[idx], toolD * 2000.0, frm.flag);
+                    // The dialog value is in mm and coordinates in 1e-3 mm, so a 4 mm entry is
+                    // passed as 4000.
+                    paths = generate_ofset_path(F[idx], toolD * 1000.0, frm.flag);
                     foreach (var path in paths)
                     {
                         if (path.Count > 0)

@@ -432,7 +432,7 @@ namespace vector_cnc
                     // $INSUNITS value 4 marks the drawing units as millimetres, which matches the
                     // /1000 on each coordinate.
                     fileRec.WriteLine("  4");
-                    fileRec.WriteLine("  9");
+                    fileRec.WriteLine("  0");
                     fileRec.WriteLine("ENDSEC");
                     fileRec.WriteLine("  0");
                     fileRec.WriteLine("SECTION");
@@ -1041,8 +1041,8 @@ namespace vector_cnc
                                     feed *= 60;
                                 fileRec.WriteLine("F" + feed.ToString("0.000"));
                                 // The drill goes straight down at tool_feed to the figure's depth,
-                                // then goes back up to the clearance height.
-                                fileRec.WriteLine("G1 Z" + F[j].depth.ToString("0.000"));
+                                // below zero as the contour path goes, then back up to clearance.
+                                fileRec.WriteLine("G1 Z" + (-Math.Abs(F[j].depth)).ToString("0.000"));
                                 ch = clearance;
 
                                 feed = F3_raise_feed;

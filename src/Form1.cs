@@ -130,6 +130,8 @@ namespace vector_cnc
         /// empty list, so opening a second form would drop the figures of the first.
         /// </summary>
         public static List<Figure> F; // list of all figures with points
+        public static int poli_union_flag; // boolean operation of CombineObjectsGerber: p_union..p_intersect
+        private string fName = ""; // the open project file, "" when none
 
         public float clearance;
         public float feedclearance;
