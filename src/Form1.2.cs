@@ -544,6 +544,18 @@ namespace vector_cnc
         }
 
 
+        /// <summary>
+        /// Grey of the tool-path preview: p = 0 gives a light grey (200), p = 1 a dark grey (60),
+        /// so it always shows on the white canvas. p is clamped to 0..1; NaN counts as 1.
+        /// </summary>
+        private Color GrayFromPercent(float p)
+        {
+            if (float.IsNaN(p) || p > 1) p = 1;
+            if (p < 0) p = 0;
+            int v = (int)Math.Round(200 - 140 * p);
+            return Color.FromArgb(v, v, v);
+        }
+
         private void PictureBox1_Paint(object sender, PaintEventArgs e)
         {
             Graphics g = e.Graphics;

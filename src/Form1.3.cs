@@ -802,6 +802,60 @@ namespace vector_cnc
 
         }
 
+        /// <summary>
+        /// Drops consecutive repeated points of F[i] in place, keeping the order. A closed figure
+        /// keeps its equal first and last point, and a drill [p, p] stays two points. F.Count
+        /// never changes.
+        /// </summary>
+        void simplify_obj(int i)
+        {
+            if (F == null || i < 0 || i >= F.Count || F[i].figs == null || F[i].figs.Length < 2) return;
+            Point[] src = F[i].figs;
+            List<Point> pts = new List<Point>();
+            pts.Add(src[0]);
+            for (int k = 1; k < src.Length; k++)
+            {
+                if (src[k] != pts[pts.Count - 1]) pts.Add(src[k]);
+            }
+            // all points equal: keep it a drill point
+            if (pts.Count == 1) pts.Add(pts[0]);
+            if (pts.Count != src.Length) F[i].figs = pts.ToArray();
+        }
+
+        /// <summary>
+        /// Removes every figure whose points equal, in the same order, those of an earlier figure,
+        /// so the first copy stays.
+        /// </summary>
+        void RemoveDuplicateFigures()
+        {
+            if (F == null) return;
+            bool removed = false;
+            for (int i = F.Count - 1; i > 0; i--)
+            {
+                for (int j = 0; j < i; j++)
+                {
+                    Point[] a = F[i].figs, b = F[j].figs;
+                    if (a == null || b == null || a.Length != b.Length) continue;
+                    bool same = true;
+                    for (int k = 0; k < a.Length && same; k++)
+                        if (a[k] != b[k]) same = false;
+                    if (same)
+                    {
+                        if (F[i] == hoverFigure) hoverFigure = null;
+                        F.RemoveAt(i);
+                        removed = true;
+                        break;
+                    }
+                }
+            }
+            // F shrank, so the hovered indices may point past its end
+            if (removed)
+            {
+                hover_obekt_indx = -1;
+                hover_pt_indx = -1;
+            }
+        }
+
             private void combifgis_2_Click(object sender, EventArgs e)
             {
 

@@ -179,6 +179,48 @@ namespace vector_cnc
 
 
         /// <summary>
+        /// Adds one circle (or arc) centred at xc, yc with radius r, all in mm, to F as a polyline
+        /// whose chords are about LcircleD long, with at least 16 of them. A full circle ends on
+        /// its first point. A radius below one stored unit gives a drill point [p, p].
+        /// </summary>
+        private void draw_circle(double xc, double yc, double r, double startDeg, double endDeg)
+        {
+            List<Point> pts = new List<Point>();
+            Point c = new Point((int)Math.Round(xc * 1000), (int)Math.Round(yc * 1000));
+            double sweep = endDeg - startDeg;
+            if (Math.Round(r * 1000) < 1 || sweep == 0)
+            {
+                pts.Add(c);
+                pts.Add(c);
+            }
+            else
+            {
+                bool full = Math.Abs(sweep) >= 360;
+                if (full) sweep = sweep > 0 ? 360 : -360;
+                int n = (int)Math.Ceiling(r * Math.Abs(sweep) * Math.PI / 180 / LcircleD);
+                if (n < 16) n = 16;
+                // a full circle stops one step short and is closed on its first point below
+                int last = full ? n - 1 : n;
+                for (int k = 0; k <= last; k++)
+                {
+                    double a = (startDeg + sweep * k / n) * Math.PI / 180;
+                    Point p = new Point((int)Math.Round((xc + r * Math.Cos(a)) * 1000), (int)Math.Round((yc + r * Math.Sin(a)) * 1000));
+                    // rounding can repeat a point on very small circles
+                    if (pts.Count == 0 || p != pts[pts.Count - 1]) pts.Add(p);
+                }
+                if (full && pts[pts.Count - 1] != pts[0]) pts.Add(pts[0]);
+            }
+            Figure circ = new Figure();
+            circ.figs = pts.ToArray();
+            circ.radius = r;
+            circ.x_centre = xc;
+            circ.y_centre = yc;
+            circ.start_angle = startDeg;
+            circ.end_angle = endDeg;
+            F.Add(circ);
+        }
+
+        /// <summary>
         /// Reads the number that follows the letter at pos. It stops at the first character that is
         /// not a digit, '-', '.' or ','. If the text does not parse, the result is 0.
         /// </summary>
