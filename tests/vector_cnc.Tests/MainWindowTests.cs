@@ -83,5 +83,33 @@ namespace vector_cnc.Tests
                 Assert.True(UI.Get<Timer>(form, "timer1").Enabled);
             }
         }
+
+        [Fact]
+        public void Every_button_and_menu_item_runs_its_job_without_an_exception()
+        {
+            using (Form1 form = UI.Open())
+            {
+                UI.F.Add(UI.Fig(0, 0, 10, 0, 10, 10, 0, 10, 0, 0));
+                UI.F.Add(UI.Fig(5, 5, 15, 5, 15, 15, 5, 15, 5, 5));
+                UI.F.ForEach(f => f.selected = true);
+                // Whatever a click opens (a dialog, a message, a file dialog) is closed unanswered.
+                var closer = new Timer { Interval = 100 };
+                closer.Tick += (s, e) =>
+                {
+                    foreach (Form modal in Application.OpenForms.Cast<Form>().Where(f => f.Modal && f.Visible).ToList())
+                        modal.Close();
+                };
+                closer.Start();
+                try
+                {
+                    foreach (string name in ButtonsToOwnHandler.Concat(new[] { "copy_btn", "paste_btn", "toolcompbtn" }))
+                    {
+                        UI.Click(form, name);
+                        form.Refresh();
+                    }
+                }
+                finally { closer.Dispose(); }
+            }
+        }
     }
 }
