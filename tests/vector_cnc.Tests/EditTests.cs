@@ -1,0 +1,66 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Reflection;
+using System.Windows.Forms;
+using vector_cnc;
+using Xunit;
+
+namespace vector_cnc.Tests
+{
+    public class EditTests
+    {
+        [Fact]
+        public void Undo_after_25_edits_restores_the_state_before_the_last_and_Redo_gives_it_back()
+        {
+            using (Form1 form = UI.Open())
+            {
+                UI.Get<NumericUpDown>(form, "angle_numUpDn").Value = 7;
+                UI.F.Add(UI.Fig(10, 0, 20, 0, 20, 5));
+                UI.F[0].selected = true;
+                var before = new List<Point[]>();
+                for (int i = 0; i < 25; i++)
+                {
+                    before.Add((Point[])UI.F[0].figs.Clone());
+                    UI.Click(form, "CW_btn");
+                }
+                Point[] last = UI.F[0].figs;
+                UI.Click(form, "Undo_btn");
+                Assert.Equal(before[24], UI.F[0].figs);
+                UI.Click(form, "Redo_btn");
+                Assert.Equal(last, UI.F[0].figs);
+            }
+        }
+
+        /// <summary>Raises a mouse event of the picture box at a place in mm.</summary>
+        static void Mouse(Form1 form, string on, MouseButtons button, double x, double y)
+        {
+            float s = UI.Get<float>(form, "scale");
+            PointF o = UI.Get<PointF>(form, "offset");
+            typeof(Control).GetMethod(on, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(UI.Get<PictureBox>(form, "pictureBox1"),
+                new object[] { new MouseEventArgs(button, 1, (int)Math.Round(x * s + o.X), (int)Math.Round(y * s + o.Y), 0) });
+        }
+
+        [Fact]
+        public void Right_click_on_the_hovered_last_point_opens_the_menu_whose_Delete_drops_it_and_drawing_goes_on()
+        {
+            using (Form1 form = UI.Open())
+            {
+                UI.F.Add(UI.Fig(10, 10, 30, 10, 30, 30, 10, 30));
+                UI.Click(form, "work_pt_btn");
+                Mouse(form, "OnMouseMove", MouseButtons.None, 10, 30);
+                Mouse(form, "OnMouseDown", MouseButtons.Right, 10, 30);
+                Mouse(form, "OnMouseUp", MouseButtons.Right, 10, 30);
+                var menu = UI.Get<ContextMenuStrip>(form, "Points_menu");
+                Assert.True(menu.Visible);
+                menu.Close();
+                UI.Click(form, "deleteToolStripMenuItem");
+                Assert.Equal(UI.Fig(10, 10, 30, 10, 30, 30).figs, UI.F[0].figs);
+                var box = UI.Get<PictureBox>(form, "pictureBox1");
+                using (var bmp = new Bitmap(box.Width, box.Height))
+                    box.DrawToBitmap(bmp, new Rectangle(0, 0, box.Width, box.Height));
+                Assert.Equal("3", UI.Get<Label>(form, "pts_count_lbl").Text);
+            }
+        }
+    }
+}
