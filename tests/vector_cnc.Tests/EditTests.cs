@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
-using System.Reflection;
 using System.Windows.Forms;
 using vector_cnc;
 using Xunit;
@@ -32,15 +31,6 @@ namespace vector_cnc.Tests
             }
         }
 
-        /// <summary>Raises a mouse event of the picture box at a place in mm.</summary>
-        static void Mouse(Form1 form, string on, MouseButtons button, double x, double y)
-        {
-            float s = UI.Get<float>(form, "scale");
-            PointF o = UI.Get<PointF>(form, "offset");
-            typeof(Control).GetMethod(on, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(UI.Get<PictureBox>(form, "pictureBox1"),
-                new object[] { new MouseEventArgs(button, 1, (int)Math.Round(x * s + o.X), (int)Math.Round(y * s + o.Y), 0) });
-        }
-
         [Fact]
         public void Right_click_on_the_hovered_last_point_opens_the_menu_whose_Delete_drops_it_and_drawing_goes_on()
         {
@@ -48,9 +38,9 @@ namespace vector_cnc.Tests
             {
                 UI.F.Add(UI.Fig(10, 10, 30, 10, 30, 30, 10, 30));
                 UI.Click(form, "work_pt_btn");
-                Mouse(form, "OnMouseMove", MouseButtons.None, 10, 30);
-                Mouse(form, "OnMouseDown", MouseButtons.Right, 10, 30);
-                Mouse(form, "OnMouseUp", MouseButtons.Right, 10, 30);
+                UI.Mouse(form, "OnMouseMove", MouseButtons.None, 10, 30);
+                UI.Mouse(form, "OnMouseDown", MouseButtons.Right, 10, 30);
+                UI.Mouse(form, "OnMouseUp", MouseButtons.Right, 10, 30);
                 var menu = UI.Get<ContextMenuStrip>(form, "Points_menu");
                 Assert.True(menu.Visible);
                 menu.Close();

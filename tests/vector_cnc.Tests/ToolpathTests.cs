@@ -26,6 +26,8 @@ namespace vector_cnc.Tests
             using (Form1 form = UI.Open())
             {
                 UI.F.Add(Sel(UI.Fig(0, 0, 10, 0, 10, 10, 0, 10, 0, 0)));
+                UI.Answering(() => UI.Click(form, "gen_ofs_btn"), UI.Cancel);
+                Assert.Single(UI.F);
                 UI.Answering(() => UI.Click(form, "gen_ofs_btn"), Offset("outside"));
                 Assert.Equal(2, UI.F.Count);
                 Assert.Equal(Rectangle.FromLTRB(-2000, -2000, 12000, 12000), Box(UI.F[1]));
@@ -63,15 +65,12 @@ namespace vector_cnc.Tests
         public void Pocket_with_a_tenth_mm_tool_adds_rings_inside_the_figure()
         {
             using (Form1 form = UI.Open())
-            using (var guard = new Timer { Interval = 200 })
             {
                 Form1.Figure sq = Sel(UI.Fig(0, 0, 1, 0, 1, 1, 0, 1, 0, 0));
                 sq.tooldiameter = 0.1;
                 UI.F.Add(sq);
-                // A refusal message is closed, so it fails the asserts instead of blocking.
-                guard.Tick += (s, e) => Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Modal)?.Close();
-                guard.Start();
-                UI.Click(form, "Pocket_islbtn");
+                // No message is answered: a refusal fails the test.
+                UI.Answering(() => UI.Click(form, "Pocket_islbtn"));
                 Assert.True(UI.F.Count > 2);
                 Assert.Equal(Rectangle.FromLTRB(50, 50, 950, 950), Box(UI.F[1]));
             }

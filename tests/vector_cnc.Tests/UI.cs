@@ -59,13 +59,20 @@ namespace vector_cnc.Tests
             var timer = new Timer { Interval = 50 };
             timer.Tick += (s, e) =>
             {
-                if (next >= answers.Length) { timer.Stop(); return; }
-                Form modal = Application.OpenForms.Cast<Form>()
-                    .LastOrDefault(f => f.Modal && f.Visible && !handled.Contains(f));
+                var open = Application.OpenForms.Cast<Form>().Where(f => f.Modal && f.Visible).ToList();
+                // After a failure every modal form is closed, so the test fails instead of waiting.
+                if (error != null) { open.ForEach(f => f.Close()); return; }
+                Form modal = open.LastOrDefault(f => !handled.Contains(f));
                 if (modal == null) return;
                 handled.Add(modal);
-                try { answers[next++](modal); }
-                catch (Exception ex) { error = ex; modal.Close(); }
+                if (next == answers.Length) { error = new InvalidOperationException("Unanswered: " + modal.Text); return; }
+                Action<Form> answer = answers[next++];
+                // Answered after the tick, so a message that the answer opens meets a later tick.
+                modal.BeginInvoke((Action)(() =>
+                {
+                    try { answer(modal); }
+                    catch (Exception ex) { error = ex; }
+                }));
             };
             timer.Start();
             try { action(); Application.DoEvents(); }
@@ -105,6 +112,15 @@ namespace vector_cnc.Tests
             if (File.Exists(path)) File.Delete(path);
             if (text != null) File.WriteAllText(path, text);
             return path;
+        }
+
+        /// <summary>Raises a mouse event (OnMouseMove, OnMouseDown, OnMouseUp) of the drawing at a place in mm.</summary>
+        public static void Mouse(Form1 form, string on, MouseButtons button, double x, double y)
+        {
+            float s = Get<float>(form, "scale");
+            PointF o = Get<PointF>(form, "offset");
+            typeof(Control).GetMethod(on, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(Get<PictureBox>(form, "pictureBox1"),
+                new object[] { new MouseEventArgs(button, 1, (int)Math.Round(x * s + o.X), (int)Math.Round(y * s + o.Y), 0) });
         }
 
         /// <summary>A figure from points given in mm.</summary>
