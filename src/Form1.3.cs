@@ -809,7 +809,7 @@ namespace vector_cnc
         /// </summary>
         void simplify_obj(int i)
         {
-            if (F == null || i < 0 || i >= F.Count || F[i].figs == null || F[i].figs.Length < 2) return;
+            if (F[i].figs == null || F[i].figs.Length < 2) return;
             Point[] src = F[i].figs;
             List<Point> pts = new List<Point>();
             pts.Add(src[0]);
@@ -828,7 +828,6 @@ namespace vector_cnc
         /// </summary>
         void RemoveDuplicateFigures()
         {
-            if (F == null) return;
             bool removed = false;
             for (int i = F.Count - 1; i > 0; i--)
             {
