@@ -833,12 +833,7 @@ namespace vector_cnc
             {
                 for (int j = 0; j < i; j++)
                 {
-                    Point[] a = F[i].figs, b = F[j].figs;
-                    if (a == null || b == null || a.Length != b.Length) continue;
-                    bool same = true;
-                    for (int k = 0; k < a.Length && same; k++)
-                        if (a[k] != b[k]) same = false;
-                    if (same)
+                    if (F[i].figs != null && F[j].figs != null && F[i].figs.SequenceEqual(F[j].figs))
                     {
                         if (F[i] == hoverFigure) hoverFigure = null;
                         F.RemoveAt(i);
