@@ -7,6 +7,13 @@ namespace vector_cnc.Properties
     {
         public static Settings Default { get; } = (Settings)Synchronized(new Settings());
 
+        /// <summary>Mono writes a setting never set in this run as empty, so each is set to its own value first.</summary>
+        public override void Save()
+        {
+            foreach (SettingsProperty p in Properties) this[p.Name] = this[p.Name];
+            base.Save();
+        }
+
         [UserScopedSetting, DefaultSettingValue("True")]
         public bool gerb_INCH_MM { get => (bool)this[nameof(gerb_INCH_MM)]; set => this[nameof(gerb_INCH_MM)] = value; }
         [UserScopedSetting, DefaultSettingValue("2")]

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using Xunit;
@@ -215,6 +216,25 @@ namespace vector_cnc.Tests
                 Edit(new[] { "Dgerb_inch", "Ddrl_inch", "Ddrl_inc_abs" }, ("Dgerb_int_val", "3"), ("Dgerb_dec_val", "4"), ("Dgerb_track_import", "1"),
                     ("Ddrl_int_val", "3"), ("Ddrl_dec_val", "5"), ("Ddrl_holes_import", "2"), ("Ddrl_tool_diam", "0.8")),
                 b => new object[] { !(bool)b[0], 3, 4, 1, !(bool)b[4], 3, 5, !(bool)b[7], 2, 0.8f });
+
+        [Fact]
+        public void Gerber_settings_saved_on_a_new_machine_keep_the_G_code_defaults_for_the_next_start()
+        {
+            // A new machine: no settings saved by this test assembly.
+            foreach (string dir in Directory.GetDirectories(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData),
+                "Mono development team"), typeof(DialogTests).Assembly.GetName().Name + "*"))
+                Directory.Delete(dir, true);
+            var settings = (System.Configuration.ApplicationSettingsBase)typeof(Form1).Assembly.GetType("vector_cnc.Properties.Settings")
+                .GetProperty("Default").GetValue(null);
+            settings.Reload();
+            using (Form1 form = UI.Open()) Run(form, "gerberSettingsToolStripMenuItem", UI.Ok);
+            settings.Reload();
+            using (Form1 next = UI.Open())
+            {
+                Assert.Equal(("nc", 5f), (next.g_code_file_ext, next.clearance));
+                Run(next, "gCodeSettingsToolStripMenuItem", UI.Ok);
+            }
+        }
 
         [Fact]
         public void About_shows_the_program_title()
