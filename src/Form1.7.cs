@@ -821,10 +821,10 @@ namespace vector_cnc
     if (contour == null || contour.Length < 2)
         return path;
 
-    // passDepth is how far Z drops over one full trip along the contour. A value of zero or below
-    // would never reach endZ.
+    // passDepth is how far Z drops over one full trip along the contour. Zero cuts the whole depth
+    // in one pass.
     if (passDepth <= 0)
-        return path;
+        passDepth = Math.Abs(endZ);
 
     // Remove duplicated consecutive points
     List<Point> clean = new List<Point>();
@@ -869,6 +869,7 @@ namespace vector_cnc
 
     double z = startZ;
     path.Add(new Point3D(contour[0].X, contour[0].Y, z));
+    int start2 = 1; // the contour point the ramp was going to when it stopped
 
     while (z > endZ + 1e-9)   // keep spinning until endZ reached
     {
@@ -876,13 +877,8 @@ namespace vector_cnc
         {
             Point a = contour[i];
             Point b = contour[i + 1];
+            start2 = i + 1;
 
-            // A two-point contour goes back to its first point on each trip, so the line is cut
-            // again from the same end at each new depth.
-            if (contour.Length == 2)
-            {
-                path.Add(new Point3D(a.X, a.Y, z));
-            }
             double segLen = Distance(a, b);
             if (segLen < 1e-9)
                 continue;
@@ -910,36 +906,34 @@ namespace vector_cnc
                 path.Add(new Point3D(x, y, z));
             }
         }
+        // An open contour goes back along itself to its first point after each trip, so the figure
+        // is cut again from the same end at each new depth and no move leaves the drawn line.
+        if (contour[0] != contour[pc - 1] && z > endZ + 1e-9)
+            for (int i = pc - 2; i >= 0; i--)
+                path.Add(new Point3D(contour[i].X, contour[i].Y, z));
     }
-    // finish the contour at final depth from the nearest contour point
+    // finish the contour at final depth from where the ramp stopped
     var last = path[path.Count - 1];
     path.Add(new Point3D(last.X, last.Y, endZ));
-    int start2 = 0;
-   
-        double mindist = double.MaxValue; // distance from path last point to return
-    
-    for(int i = 0; i< pc; i++)
-        {
-        double dx = contour[i].X - last.X;
-        double dy = contour[i].Y - last.Y;
-        // Squared distance is enough for finding the nearest contour point.
-        double  d = dx * dx + dy * dy;
-        if (d < mindist)
-        {
-            mindist = d;
-            start2 = i;
-        }
-    }
-        // Points after the nearest one are run at endZ, up to the contour's last point.
-        for (int i = start2+1; i < pc; i++)
+        // Points from the one the ramp was going to are run at endZ, up to the contour's last point.
+        for (int i = start2; i < pc; i++)
     {
         path.Add(new Point3D(contour[i].X, contour[i].Y, endZ));
     }
 
-        if (contour.Length == 2)
+        if (contour[0] != contour[pc - 1])
          {
-             // The two-point case ends back at its first point at the final Z.
-             path.Add(new Point3D(contour[0].X, contour[0].Y, z));
+             // An open contour goes back along itself to its first point at the final Z.
+             for (int i = pc - 2; i >= 0; i--)
+                 path.Add(new Point3D(contour[i].X, contour[i].Y, endZ));
+         }
+        else
+         {
+             // A closed contour goes on round to where the ramp stopped, so every edge is cut
+             // at the final Z.
+             for (int i = 1; i < start2; i++)
+                 path.Add(new Point3D(contour[i].X, contour[i].Y, endZ));
+             path.Add(new Point3D(last.X, last.Y, endZ));
          }
 
 
@@ -982,9 +976,9 @@ namespace vector_cnc
                         if (F[j].figs.Length != 0)
                         {
                             double x, y;
-                            // Figures of more than two points are cut as contours. Figures of one
-                            // or two points are treated as drills at their first point.
-                            if (F[j].figs.Length > 2)
+                            // Figures of more than two points, and two-point lines, are cut as
+                            // contours. One point or two equal points [p, p] is a drill at that point.
+                            if (F[j].figs.Length > 2 || (F[j].figs.Length == 2 && F[j].figs[0] != F[j].figs[1]))
                             {
                                 fileRec.WriteLine("(Object " + j.ToString() + " )");
                                 // A nonzero compensation cuts offset paths instead of the drawn
@@ -1033,6 +1027,9 @@ namespace vector_cnc
                                 // Example: 10 becomes 600.
                                 if (how_to_export_feed != 0)
                                     feed *= 60;
+                                // The drill raises to clearance first, as write_file_contour does, so
+                                // the rapid move stays above the work.
+                                fileRec.WriteLine("G0 Z" + clearance.ToString("0.000"));
                                 fileRec.WriteLine("G0 X" + x.ToString("0.000") + " Y" + y.ToString("0.000") +
                                     " F" + feed.ToString("0.000"));
 

@@ -66,6 +66,53 @@ namespace vector_cnc.Tests
         }
 
         [Fact]
+        public void GCode_export_cuts_each_figure_on_its_drawn_line_down_to_the_depth()
+        {
+            using (Form1 form = UI.Open())
+            {
+                // A hole first, a square at pass 0.45, an open V, a two-point line and a triangle at pass 0.
+                Form1.Figure[] f = { UI.Fig(50, 50, 50, 50), UI.Fig(0, 0, 10, 0, 10, 10, 0, 10, 0, 0),
+                    UI.Fig(0, 20, 10, 30, 20, 20), UI.Fig(30, 0, 40, 0), UI.Fig(30, 10, 40, 10, 40, 20, 30, 10) };
+                double[] pass = { 1, 0.45, 0.5, 0.5, 0 };
+                for (int i = 0; i < f.Length; i++)
+                {
+                    f[i].depth = 1; f[i].depth_pass = pass[i]; f[i].tool_d_compensate = 0;
+                    UI.F.Add(f[i]);
+                }
+                string[] l = Export(form, "exportGCodeToolStripMenuItem", "figures.nc");
+                Assert.StartsWith("G0 Z", l[Array.FindIndex(l, s => s.StartsWith("G0 X")) - 1]);
+                // The G1 moves as (x0, y0, z0, x1, y1, z1), each from where the move before left the tool.
+                var moves = new System.Collections.Generic.List<double[]>();
+                double[] at = new double[3];
+                foreach (string s in l.Where(s => s.StartsWith("G0 ") || s.StartsWith("G1 ")))
+                {
+                    double[] to = (double[])at.Clone();
+                    foreach (string w in s.Split(' ').Skip(1))
+                        if ("XYZ".IndexOf(w[0]) >= 0) to["XYZ".IndexOf(w[0])] = double.Parse(w.Substring(1));
+                    if (s.StartsWith("G1")) moves.Add(at.Concat(to).ToArray());
+                    at = to;
+                }
+                // Distance in mm from (x, y) to the segment a-b.
+                Func<double, double, double, double, double, double, double> dist = (x, y, ax, ay, bx, by) =>
+                {
+                    double dx = bx - ax, dy = by - ay, t = dx == 0 && dy == 0 ? 0 : ((x - ax) * dx + (y - ay) * dy) / (dx * dx + dy * dy);
+                    t = Math.Max(0, Math.Min(1, t));
+                    return Math.Sqrt(Math.Pow(x - ax - t * dx, 2) + Math.Pow(y - ay - t * dy, 2));
+                };
+                var segs = f.SelectMany(g => g.figs.Zip(g.figs.Skip(1), (a, b) => new[] { a.X / 1000.0, a.Y / 1000.0, b.X / 1000.0, b.Y / 1000.0 })).ToList();
+                foreach (double[] m in moves)
+                    Assert.True(segs.Any(g => dist(m[0], m[1], g[0], g[1], g[2], g[3]) < 0.002 && dist(m[3], m[4], g[0], g[1], g[2], g[3]) < 0.002),
+                        "off the drawing: " + string.Join(" ", m));
+                // Every line of every figure but the hole is cut at Z-1, checked at 101 places along it.
+                foreach (double[] g in segs.Where(g => g[0] != g[2] || g[1] != g[3]))
+                    foreach (double t in Enumerable.Range(0, 101).Select(k => k / 100.0))
+                        Assert.True(moves.Any(m => m[2] == -1 && m[5] == -1 &&
+                            dist(g[0] + t * (g[2] - g[0]), g[1] + t * (g[3] - g[1]), m[0], m[1], m[3], m[4]) < 0.002),
+                            "not at full depth: " + (g[0] + t * (g[2] - g[0])) + " " + (g[1] + t * (g[3] - g[1])));
+            }
+        }
+
+        [Fact]
         public void GCode_export_cuts_an_open_figure_compensated_outside_around_it()
         {
             using (Form1 form = UI.Open())
