@@ -428,6 +428,8 @@ namespace vector_cnc
 
                                 skip_this_line = true;
                             }
+                            // A G04 line is a comment and draws nothing.
+                            if (lines[i].Substring(0, 3) == "G04") skip_this_line = true;
                         }
 
                         if (!skip_this_line)
@@ -881,16 +883,17 @@ namespace vector_cnc
                             case "Y":
 
                                 // X and Y are modal, so a line giving only one axis keeps the
-                                // other from the previous hole.
+                                // other from the previous hole. With drl_inc_abs each coordinate
+                                // given is added to the current one.
                                 commad_index = lines[i].IndexOf("X");
                                 if (commad_index != -1)
                                 {
-                                    x_current = return_value_from_string_dril(lines[i], commad_index);
+                                    x_current = (drl_inc_abs ? x_current : 0) + return_value_from_string_dril(lines[i], commad_index);
                                 }
                                 commad_index = lines[i].IndexOf("Y");
                                 if (commad_index != -1)
                                 {
-                                    y_current = return_value_from_string_dril(lines[i], commad_index);
+                                    y_current = (drl_inc_abs ? y_current : 0) + return_value_from_string_dril(lines[i], commad_index);
                                 }
                                 Figure fig5 = new Figure();
                                 switch (drl_holes_import)
@@ -900,9 +903,9 @@ namespace vector_cnc
                                         figs_cur = new List<Point>();
                                         // A "dot" is two identical points, so it is stored as a
                                         // zero-length line.
-                                        aux = new Point((int)(x_current * 1000), (int)(y_current * 1000));
+                                        aux = new Point((int)Math.Round(x_current * 1000), (int)Math.Round(y_current * 1000));
                                         figs_cur.Add(aux);
-                                        aux = new Point((int)(x_current * 1000), (int)(y_current * 1000));
+                                        aux = new Point((int)Math.Round(x_current * 1000), (int)Math.Round(y_current * 1000));
                                         figs_cur.Add(aux);
                                         Figure tmp3 = new Figure();
                                         tmp3.figure = Fline;
@@ -924,7 +927,7 @@ namespace vector_cnc
                                         {
                                             // plot just a point
                                             figs_cur = new List<Point>();
-                                            aux = new Point((int)(x_current * 1000), (int)(y_current * 1000));
+                                            aux = new Point((int)Math.Round(x_current * 1000), (int)Math.Round(y_current * 1000));
                                             figs_cur.Add(aux);
 
                                             tmp3 = new Figure();

@@ -310,23 +310,22 @@ namespace vector_cnc
         }
 
         /// <summary>
-        /// An apend value of 0 clears the current figures before the dialog is shown, so cancelling
-        /// the dialog still leaves the board empty; any other value appends to the existing
-        /// figures.
+        /// An apend value of 0 clears the current figures once a file has been chosen, so cancelling
+        /// the dialog leaves the drawing and its file name as they were; any other value appends to
+        /// the existing figures.
         /// </summary>
         private void file_open_btn(int apend)
         {
-            fName = "";
-            if (apend == 0)
-            {
-                F.Clear();
-            }
             OpenFileDialog dlg = new OpenFileDialog();
             dlg.Filter = "PRO CNC|*.pcd";
             if (dlg.ShowDialog() == DialogResult.OK)
             {
                 if (dlg.FileName != null)
                 {
+                    if (apend == 0)
+                    {
+                        F.Clear();
+                    }
                     fName = dlg.FileName;
                     BinaryReader reader = new BinaryReader(File.Open(fName, FileMode.Open, FileAccess.Read));
                     try
@@ -399,8 +398,8 @@ namespace vector_cnc
                     pictureBox1.Invalidate();
                 }
             }
-            // The title is updated even when the dialog is cancelled, in which case fName is empty
-            // and only the separator is shown.
+            // The title is updated even when the dialog is cancelled, in which case it shows the
+            // file name kept from before.
             this.Text = title + " -> " + fName;
         }
 

@@ -331,14 +331,15 @@ namespace vector_cnc
 
         private void closeToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            // Yes saves, then clears the project. No clears it without saving. Cancel keeps
-            // everything unchanged.
+            // Yes saves, then clears the project; a cancelled save keeps it. No clears it without
+            // saving. Cancel keeps everything unchanged.
             DialogResult dialogResult = MessageBox.Show("Save changes?", "Confirm", MessageBoxButtons.YesNoCancel, MessageBoxIcon.Question);
             if (dialogResult == DialogResult.Yes)
             {
 
                 if (fName == "") save_name();
                 else save_as();
+                if (fName == "") return;
 
                 F.Clear();
                 fName = "";

@@ -1,6 +1,10 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
 using Xunit;
 
 namespace vector_cnc.Tests
@@ -35,6 +39,23 @@ namespace vector_cnc.Tests
         }
 
         [Fact]
+        public void Cancelling_the_file_dialog_of_close_yes_or_of_open_keeps_the_drawing_and_its_name()
+        {
+            using (Form1 form = UI.Open())
+            {
+                UI.F.Add(UI.Fig(0, 0, 5, 5));
+                Form1.Figure f = UI.F.Single();
+                UI.Answering(() => UI.Click(form, "closeToolStripMenuItem"), msg => UI.Press(msg, "Yes"), UI.Cancel);
+                Assert.Same(f, UI.F.Single());
+                string path = UI.Temp("kept.pcd");
+                UI.Answering(() => UI.Click(form, "saveAsToolStripMenuItem"), UI.FileName(path));
+                UI.Answering(() => UI.Click(form, "openToolStripMenuItem"), UI.Cancel);
+                Assert.Same(f, UI.F.Single());
+                Assert.Equal(path, UI.Get<string>(form, "fName"));
+            }
+        }
+
+        [Fact]
         public void Dxf_export_writes_closed_sections_and_both_figures()
         {
             using (Form1 form = UI.Open())
@@ -63,6 +84,41 @@ namespace vector_cnc.Tests
                 Assert.Contains("G1 Z-1.000", l);
                 Assert.Contains(l, s => s.StartsWith("G1 X") && s.EndsWith(" Z-1.000"));
             }
+        }
+
+        [Fact]
+        public void Started_under_a_comma_decimal_culture_GCode_is_read_and_written_with_a_decimal_point()
+        {
+            string nc = UI.Temp("point.nc", "G0 Z5\nG0 X0 Y0\nG1 Z-1\nG1 X45.5 Y0\nG1 X45.5 Y10\nG0 Z5\n");
+            int x = 0;
+            string[] l = null;
+            Exception error = null;
+            var timer = new System.Windows.Forms.Timer { Interval = 50 };
+            timer.Tick += (s, e) =>
+            {
+                Form1 form = Application.OpenForms.OfType<Form1>().FirstOrDefault();
+                if (form == null) return;
+                timer.Stop();
+                try
+                {
+                    UI.Answering(() => UI.Click(form, "importGCodeToolStripMenuItem"), UI.FileName(nc));
+                    x = UI.F.Single().figs.Max(p => p.X);
+                    l = Export(form, "exportGCodeToolStripMenuItem", "point_out.nc");
+                }
+                catch (Exception ex) { error = ex; }
+                form.Close();
+            };
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            try
+            {
+                Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+                timer.Start();
+                typeof(Form1).Assembly.GetType("vector_cnc.Program").GetMethod("Main", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, null);
+            }
+            finally { timer.Dispose(); Thread.CurrentThread.CurrentCulture = culture; }
+            if (error != null) throw error;
+            Assert.Equal(45500, x);
+            Assert.Contains(l, s => s.StartsWith("G1 X45.500"));
         }
 
         [Fact]

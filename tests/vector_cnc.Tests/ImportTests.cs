@@ -10,10 +10,10 @@ namespace vector_cnc.Tests
     public class ImportTests
     {
         /// <summary>Sets Gerber and drill settings through their dialog; (true, 1) are the defaults.</summary>
-        static void Settings(Form1 form, bool inch, int holes) =>
+        static void Settings(Form1 form, bool inch, int holes, bool incremental = false) =>
             UI.Answering(() => UI.Click(form, "gerberSettingsToolStripMenuItem"), dlg =>
             {
-                foreach (var c in UI.All<CheckBox>(dlg)) c.Checked = inch && c.Name != "Ddrl_inc_abs";
+                foreach (var c in UI.All<CheckBox>(dlg)) c.Checked = c.Name == "Ddrl_inc_abs" ? incremental : inch;
                 UI.Fill("OK", ("Dgerb_int_val", "2"), ("Dgerb_dec_val", "3"), ("Dgerb_track_import", "3"), ("Ddrl_int_val", "2"),
                     ("Ddrl_dec_val", "3"), ("Ddrl_holes_import", holes + ""), ("Ddrl_tool_diam", "1"))(dlg);
             });
@@ -41,7 +41,7 @@ namespace vector_cnc.Tests
                 {
                     Settings(form, false, 1);
                     Import(form, "importGerberToolStripMenuItem", "board.gbr", "%FSLAX23Y23*%\n%MOMM*%\n%ADD10C,0.8*%\n%ADD11C,0.5*%\n"
-                        + "D10*\nX5000Y5000D03*\nD11*\nX10000Y5000D02*\nX20000Y5000D01*\nM02*\n");
+                        + "D10*\nX5000Y5000D03*\nG04 Layer: Top, X and Y in mm*\nD11*\nX10000Y5000D02*\nX20000Y5000D01*\nM02*\n");
                     Assert.Equal(2, UI.F.Count);
                     Circle(UI.F[0], 5, 5, 0.4);
                     Form1.Figure t = UI.F[1];
@@ -80,6 +80,19 @@ namespace vector_cnc.Tests
                     Circle(UI.F[0], 5, 5, 0.4);
                     Circle(UI.F[1], 10, 5, 0.4);
                     Circle(UI.F[2], 15, 10, 0.5);
+                }
+                finally { Settings(form, true, 1); }
+        }
+
+        [Fact]
+        public void Incremental_inch_drill_file_adds_each_coordinate_and_places_dots_on_the_nearest_unit()
+        {
+            using (Form1 form = UI.Open())
+                try
+                {
+                    Settings(form, true, 1, true);
+                    Import(form, "importDrillToolStripMenuItem", "incremental.drl", "M48\nINCH\nT1C0.032\n%\nT1\nX01000Y00500\nX01000\nX01000Y01000\nM30\n");
+                    Assert.Equal(new[] { new Point(25400, 12700), new Point(50800, 12700), new Point(76200, 38100) }, UI.F.Select(f => f.figs[0]));
                 }
                 finally { Settings(form, true, 1); }
         }
