@@ -605,10 +605,10 @@ namespace vector_cnc
                     start_angle = hoverFigure.start_angle,
                     end_angle = hoverFigure.end_angle
                 };
-                // The break point stays in the first part only. For 5 points broken at index 2,
-                // part1 holds points 0–2 and part2 holds points 3–4.
+                // The break point is kept in both parts. For 5 points broken at index 2,
+                // part1 holds points 0–2 and part2 holds points 2–4.
                 part1.figs = pts.Take(hover_point + 1).ToArray();
-                part2.figs = pts.Skip(hover_point + 1).ToArray();
+                part2.figs = pts.Skip(hover_point).ToArray();
                 // A single point is doubled so that each piece keeps at least two points and stays
                 // a drawable segment.
                 if (part1.figs.Length == 1)

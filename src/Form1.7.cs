@@ -205,8 +205,9 @@ namespace vector_cnc
 
                 // The target size in mm is times 1000 to reach point units. Example: a 20 mm
                 // target over a current width of 10000 units gives a scale of 2.
-                double scaleX = (all_size_x*1000) / fig.x_size;
-                double scaleY = (all_size_y *1000)/ fig.y_size;
+                // A zero side keeps its place (scale 1).
+                double scaleX = fig.x_size == 0 ? 1.0 : (all_size_x*1000) / fig.x_size;
+                double scaleY = fig.y_size == 0 ? 1.0 : (all_size_y *1000)/ fig.y_size;
 
                 for (int j = 0; j < fig.figs.Length; j++)
                 {
@@ -256,10 +257,9 @@ namespace vector_cnc
             {
                 PointF pt = new PointF(fig.figs[i].X, fig.figs[i].Y);
                 PointF rotated = RotatePoint(pt, pivot, alpha);
-                // Each rotation cuts the result down to a whole unit, so turning the same figure
-                // many times can drift it by thousandths of a mm.
-                fig.figs[i].X = (int)rotated.X;
-                fig.figs[i].Y = (int)rotated.Y;
+                // Each rotation rounds the result to the nearest whole unit.
+                fig.figs[i].X = (int)Math.Round(rotated.X);
+                fig.figs[i].Y = (int)Math.Round(rotated.Y);
             }
 
             // Rotate centroid as well

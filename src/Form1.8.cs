@@ -631,9 +631,10 @@ namespace vector_cnc
                         {
                             pts1.Insert(i + 1, intersection);
                             totalIntersections++;
-                            // Skipping one index moves on past the new point. The next segment
-                            // checked then runs from the new point to the old end.
-                            i++; // To avoid check the point just inserted
+                            // The segment now ends at the new point, so a later crossing nearer to
+                            // A1 goes in before it; the piece from the new point to the old end is
+                            // checked on the next i.
+                            A2 = intersection;
                         }
 
                         if (!pts2.Contains(intersection))

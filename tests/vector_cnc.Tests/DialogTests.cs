@@ -108,9 +108,13 @@ namespace vector_cnc.Tests
         {
             using (Form1 form = UI.Open())
             {
-                UI.F.AddRange(new[] { Sq(0, 0, 10, 10), Sq(20, 0, 4, 2), Sq(40, 0, 5, 5, false) });
+                // A zero side keeps its place: the line (20,70)-(40,70) and the hole at (80,40).
+                var line = UI.Fig(20, 70, 40, 70);
+                var hole = UI.Fig(80, 40, 80, 40);
+                line.selected = hole.selected = true;
+                UI.F.AddRange(new[] { Sq(0, 0, 10, 10), Sq(20, 0, 4, 2), Sq(40, 0, 5, 5, false), line, hole });
                 Run(form, "eq_all_sizes_btn", UI.Fill("OK", ("all_sX", "6"), ("all_sY", "3")));
-                var after = new[] { Pts(2, 3.5, 8, 3.5, 8, 6.5, 2, 6.5, 2, 3.5), Pts(19, -0.5, 25, -0.5, 25, 2.5, 19, 2.5, 19, -0.5), Pts(40, 0, 45, 0, 45, 5, 40, 5, 40, 0) };
+                var after = new[] { Pts(2, 3.5, 8, 3.5, 8, 6.5, 2, 6.5, 2, 3.5), Pts(19, -0.5, 25, -0.5, 25, 2.5, 19, 2.5, 19, -0.5), Pts(40, 0, 45, 0, 45, 5, 40, 5, 40, 0), Pts(27, 70, 33, 70), Pts(80, 40, 80, 40) };
                 Assert.Equal(after, UI.F.Select(f => f.figs));
                 Run(form, "eq_all_sizes_btn", dlg => { Assert.Equal("6", UI.Find<TextBox>(dlg, "all_sX").Text); UI.Fill("Cancel", ("all_sX", "1"))(dlg); });
                 Assert.Equal(after, UI.F.Select(f => f.figs));

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Linq;
 using System.Windows.Forms;
 using vector_cnc;
 using Xunit;
@@ -28,6 +29,52 @@ namespace vector_cnc.Tests
                 Assert.Equal(before[24], UI.F[0].figs);
                 UI.Click(form, "Redo_btn");
                 Assert.Equal(last, UI.F[0].figs);
+            }
+        }
+
+        [Fact]
+        public void CW_then_CCW_rounds_each_turned_point_to_the_nearest_unit()
+        {
+            using (Form1 form = UI.Open())
+            {
+                UI.Get<NumericUpDown>(form, "angle_numUpDn").Value = 30;
+                UI.F.Add(UI.Fig(20, 0, 20, 0));
+                UI.F[0].selected = true;
+                UI.Click(form, "CW_btn");
+                Assert.Equal(new Point(17321, 10000), UI.F[0].figs[0]);
+                UI.Click(form, "CCW_btn");
+                Assert.Equal(new Point(20000, 0), UI.F[0].figs[0]);
+            }
+        }
+
+        [Fact]
+        public void Break_apart_at_a_hovered_middle_point_keeps_it_in_both_parts()
+        {
+            using (Form1 form = UI.Open())
+            {
+                UI.F.Add(UI.Fig(10, 10, 30, 10, 30, 30, 10, 30, 10, 50));
+                UI.F.Add(UI.Fig(60, 10, 80, 10, 80, 30, 60, 30, 60, 10));
+                UI.Click(form, "work_pt_btn");
+                UI.Mouse(form, "OnMouseMove", MouseButtons.None, 30, 30);
+                UI.Click(form, "breakApartToolStripMenuItem");
+                UI.Mouse(form, "OnMouseMove", MouseButtons.None, 80, 30);
+                UI.Click(form, "breakApartToolStripMenuItem");
+                var parts = new[] { UI.Fig(10, 10, 30, 10, 30, 30), UI.Fig(30, 30, 10, 30, 10, 50), UI.Fig(60, 10, 80, 10, 80, 30), UI.Fig(80, 30, 60, 30, 60, 10) };
+                Assert.Equal(parts.Select(f => f.figs), UI.F.Select(f => f.figs));
+            }
+        }
+
+        [Fact]
+        public void Cross_points_go_in_order_along_each_side_of_both_selected_figures()
+        {
+            using (Form1 form = UI.Open())
+            {
+                UI.F.Add(UI.Fig(10, 10, 30, 10, 30, 30, 10, 30, 10, 10));
+                UI.F.Add(UI.Fig(5, 15, 35, 15, 35, 25, 5, 25, 5, 15));
+                UI.F.ForEach(f => f.selected = true);
+                UI.Answering(() => UI.Click(form, "crossinf_figs_btn"), UI.Ok);
+                Assert.Equal(UI.Fig(10, 10, 30, 10, 30, 15, 30, 25, 30, 30, 10, 30, 10, 25, 10, 15, 10, 10).figs, UI.F[0].figs);
+                Assert.Equal(UI.Fig(5, 15, 10, 15, 30, 15, 35, 15, 35, 25, 30, 25, 10, 25, 5, 25, 5, 15).figs, UI.F[1].figs);
             }
         }
 
