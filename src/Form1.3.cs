@@ -438,10 +438,10 @@ namespace vector_cnc
                     if (status_var == 1)
                     {
                         fig.selected = true;
-                        mill_order_indx.Add(fi);
+                        if (!mill_order_indx.Contains(fi)) mill_order_indx.Add(fi);
                         pictureBox1.Invalidate();
-                        // Finishes once the number of clicks equals the figure count. The clicks
-                        // are not checked for being distinct.
+                        // Finishes once every figure is in the order; a figure already in it is
+                        // not counted again.
                         if (mill_order_indx.Count == F.Count)
                         {
                             MessageBox.Show(ArrangeFiguresByIndexes(), "Information", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
@@ -610,16 +610,17 @@ namespace vector_cnc
         }
 
         /// <summary>
-        /// The stack gives the latest snapshot to undo. The queue keeps the oldest snapshot at its
-        /// head, so the history can be cut back to MaxHistory; the stack is rebuilt from it oldest
-        /// first, which leaves the newest snapshot on top.
+        /// The stack gives the latest snapshot to undo. The queue is rebuilt from the stack with the
+        /// oldest snapshot at its head, so it holds only the states still to walk back and the
+        /// history can be cut back to MaxHistory; the stack is rebuilt from it oldest first, which
+        /// leaves the newest snapshot on top.
         /// </summary>
         private void SaveStateForUndo()
         {
             var snapshot = CloneFigures(F);
 
             undoStack.Push(snapshot);
-            undoQueue.Enqueue(snapshot);
+            undoQueue = new Queue<List<Figure>>(undoStack.Reverse());
 
             if (undoQueue.Count > MaxHistory)
             {
@@ -638,7 +639,7 @@ namespace vector_cnc
             var snapshot = CloneFigures(state);
 
             redoStack.Push(snapshot);
-            redoQueue.Enqueue(snapshot);
+            redoQueue = new Queue<List<Figure>>(redoStack.Reverse());
 
             if (redoQueue.Count > MaxHistory)
             {

@@ -572,6 +572,15 @@ namespace vector_cnc
                                         cotr1 = compleksFigureList1.Count;
                                         cotr = -1;
                                     }
+                                    else
+                                    {
+                                        // The contour lies wholly inside the grown obstacle, so it
+                                        // is dropped and not offset further inward.
+                                        indexArrayFigureToRemove.Add(index_figures_array[cotr]);
+                                        index_figures_array[cotr] = -1;
+                                        matchIndexList = 1;
+                                        cotr1 = compleksFigureList1.Count;
+                                    }
                                 }
                             }
                             cotr1++;

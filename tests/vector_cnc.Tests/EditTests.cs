@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Linq;
 using System.Windows.Forms;
 using vector_cnc;
 using Xunit;
@@ -28,6 +29,51 @@ namespace vector_cnc.Tests
                 Assert.Equal(before[24], UI.F[0].figs);
                 UI.Click(form, "Redo_btn");
                 Assert.Equal(last, UI.F[0].figs);
+            }
+        }
+
+        [Fact]
+        public void Undo_and_Redo_walk_the_states_seen_after_an_undone_branch_and_after_rounds_of_undo_and_redo()
+        {
+            using (Form1 form = UI.Open())
+            {
+                UI.Get<NumericUpDown>(form, "angle_numUpDn").Value = 7;
+                UI.F.Add(UI.Fig(10, 0, 20, 0, 20, 5));
+                UI.F[0].selected = true;
+                var seen = new List<Point[]> { (Point[])UI.F[0].figs.Clone() };
+                void Edits(int n) { for (int i = 0; i < n; i++) { UI.Click(form, "CW_btn"); seen.Add((Point[])UI.F[0].figs.Clone()); } }
+                Edits(12);
+                for (int i = 0; i < 6; i++) UI.Click(form, "Undo_btn");
+                seen.RemoveRange(7, 6);
+                Edits(9);
+                for (int i = seen.Count - 2; i >= 0; i--)
+                {
+                    UI.Click(form, "Undo_btn");
+                    Assert.True(seen[i].SequenceEqual(UI.F[0].figs), "undo to state " + i);
+                }
+                Edits(2);
+                for (int i = 0; i < 11; i++)
+                    foreach (string b in new[] { "Undo_btn", "Undo_btn", "Redo_btn", "Redo_btn" }) UI.Click(form, b);
+                UI.Click(form, "Redo_btn");
+                Assert.Equal(seen.Last(), UI.F[0].figs);
+            }
+        }
+
+        [Fact]
+        public void Mill_order_counts_a_figure_clicked_twice_once_and_ends_after_the_last_figure()
+        {
+            using (Form1 form = UI.Open())
+            {
+                for (int y = 0; y <= 20; y += 10) UI.F.Add(UI.Fig(0, y, 10, y));
+                var figs = UI.F.ToArray();
+                UI.Click(form, "SeqMillBtn");
+                UI.Answering(() =>
+                {
+                    foreach (int y in new[] { 10, 10, 0, 20 })
+                        foreach (string on in new[] { "OnMouseDown", "OnMouseUp", "OnMouseClick" })
+                            UI.Mouse(form, on, MouseButtons.Left, 5, y);
+                }, UI.Ok);
+                Assert.Equal(new[] { figs[1], figs[0], figs[2] }, UI.F);
             }
         }
 

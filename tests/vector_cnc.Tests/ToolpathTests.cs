@@ -77,6 +77,23 @@ namespace vector_cnc.Tests
         }
 
         [Fact]
+        public void Pocket_around_a_centred_island_stops_at_the_ring_around_it()
+        {
+            using (Form1 form = UI.Open())
+            {
+                Form1.Figure sq = Sel(UI.Fig(0, 20, 20, 20, 20, 40, 0, 40, 0, 20));
+                sq.tooldiameter = 1;
+                UI.F.Add(sq);
+                UI.F.Add(UI.Fig(8, 28, 12, 28, 12, 32, 8, 32, 8, 28));
+                UI.Answering(() => UI.Click(form, "Pocket_islbtn"));
+                Assert.Equal(17, UI.F.Count);
+                Rectangle island = Rectangle.FromLTRB(8000, 28000, 12000, 32000);
+                Assert.DoesNotContain(UI.F.Skip(2).SelectMany(f => f.figs), p =>
+                    p.X >= island.Left && p.X <= island.Right && p.Y >= island.Top && p.Y <= island.Bottom);
+            }
+        }
+
+        [Fact]
         public void Pocket_refuses_an_open_figure()
         {
             using (Form1 form = UI.Open())
