@@ -48,6 +48,33 @@ namespace vector_cnc.Tests
         }
 
         [Fact]
+        public void Undo_and_Redo_walk_the_states_seen_after_an_undone_branch_and_after_rounds_of_undo_and_redo()
+        {
+            using (Form1 form = UI.Open())
+            {
+                UI.Get<NumericUpDown>(form, "angle_numUpDn").Value = 7;
+                UI.F.Add(UI.Fig(10, 0, 20, 0, 20, 5));
+                UI.F[0].selected = true;
+                var seen = new List<Point[]> { (Point[])UI.F[0].figs.Clone() };
+                void Edits(int n) { for (int i = 0; i < n; i++) { UI.Click(form, "CW_btn"); seen.Add((Point[])UI.F[0].figs.Clone()); } }
+                Edits(12);
+                for (int i = 0; i < 6; i++) UI.Click(form, "Undo_btn");
+                seen.RemoveRange(7, 6);
+                Edits(9);
+                for (int i = seen.Count - 2; i >= 0; i--)
+                {
+                    UI.Click(form, "Undo_btn");
+                    Assert.True(seen[i].SequenceEqual(UI.F[0].figs), "undo to state " + i);
+                }
+                Edits(2);
+                for (int i = 0; i < 11; i++)
+                    foreach (string b in new[] { "Undo_btn", "Undo_btn", "Redo_btn", "Redo_btn" }) UI.Click(form, b);
+                UI.Click(form, "Redo_btn");
+                Assert.Equal(seen.Last(), UI.F[0].figs);
+            }
+        }
+
+        [Fact]
         public void Break_apart_at_a_hovered_middle_point_keeps_it_in_both_parts()
         {
             using (Form1 form = UI.Open())
@@ -75,6 +102,24 @@ namespace vector_cnc.Tests
                 UI.Answering(() => UI.Click(form, "crossinf_figs_btn"), UI.Ok);
                 Assert.Equal(UI.Fig(10, 10, 30, 10, 30, 15, 30, 25, 30, 30, 10, 30, 10, 25, 10, 15, 10, 10).figs, UI.F[0].figs);
                 Assert.Equal(UI.Fig(5, 15, 10, 15, 30, 15, 35, 15, 35, 25, 30, 25, 10, 25, 5, 25, 5, 15).figs, UI.F[1].figs);
+            }
+        }
+
+        [Fact]
+        public void Mill_order_counts_a_figure_clicked_twice_once_and_ends_after_the_last_figure()
+        {
+            using (Form1 form = UI.Open())
+            {
+                for (int y = 0; y <= 20; y += 10) UI.F.Add(UI.Fig(0, y, 10, y));
+                var figs = UI.F.ToArray();
+                UI.Click(form, "SeqMillBtn");
+                UI.Answering(() =>
+                {
+                    foreach (int y in new[] { 10, 10, 0, 20 })
+                        foreach (string on in new[] { "OnMouseDown", "OnMouseUp", "OnMouseClick" })
+                            UI.Mouse(form, on, MouseButtons.Left, 5, y);
+                }, UI.Ok);
+                Assert.Equal(new[] { figs[1], figs[0], figs[2] }, UI.F);
             }
         }
 
