@@ -62,8 +62,8 @@ namespace vector_cnc
                     max_pt_value = f.figs.Length;
                 }
 
-                // i is incremented before m is taken, so m is one-based and 0 means "no hovered
-                // figure"; the panel code later uses m - 1.
+                // i counts the drawn figures. m is one more than the hovered figure's index in F,
+                // so 0 means "no hovered figure"; the panel code later uses m - 1.
                 i++;
 
                 Color c;
@@ -91,7 +91,7 @@ namespace vector_cnc
 
                 }
 
-                if (f == hoverFigure) m = i;
+                if (f == hoverFigure) m = F.IndexOf(f) + 1;
 
                 // pencl is the tool diameter in world millimetres; it is the pen width for the
                 // tool path, so the path shows the real cut width at any zoom.
@@ -207,8 +207,8 @@ namespace vector_cnc
                                                     float d = pencl;
                                                     g.FillEllipse(
                                                         b1,
-                                                        a[k][0].X / 1000 - d / 2,
-                                                        a[k][0].Y / 1000 - d / 2,
+                                                        a[k][0].X / 1000f - d / 2,
+                                                        a[k][0].Y / 1000f - d / 2,
                                                         d,
                                                        pencl);
                                              } 
@@ -345,6 +345,8 @@ namespace vector_cnc
                             pencl);
                     }
                 }
+                pn.Dispose();
+                hvp.Dispose();
             }
 
             // Mode 3 is the join at a point: once the first point is picked it is ringed in
@@ -384,8 +386,8 @@ namespace vector_cnc
             min_max_pts_lbl.Text = min_pts_conter.ToString() + " indx " + min_pt_value.ToString() + " pts | " + max_pts_counter.ToString() + " indx " + max_pt_value.ToString() + " pts";
 
 
-            // m is one-based, so m - 1 is the index of the hovered figure among the drawn figures.
-            // This matches F only while no figure before it was skipped as empty.
+            // m is one-based, so m - 1 is the index of the hovered figure in F, also when a figure
+            // before it was skipped as empty.
             if (m != 0)
             {
                 hoverFig_lbl.Text = (m - 1).ToString() + " / " + hover_point.ToString();
@@ -720,6 +722,9 @@ namespace vector_cnc
             Pen marker = new Pen(Color.LightGray, 2);
             g.DrawLine(marker, mxs, 0, mxs, client.Height);
             g.DrawLine(marker, 0, mys, client.Width, mys);
+            marker.Dispose();
+            font.Dispose();
+            barBrush.Dispose();
         }
 
         /// <summary>

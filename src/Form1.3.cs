@@ -164,6 +164,9 @@ namespace vector_cnc
             }
             else
             {
+                // The snapshot is taken before either figure is reversed in place below.
+                SaveStateForUndo();
+
                 // The joined figure takes all tool and shape settings from the first figure. The
                 // second figure's settings are dropped.
                 Figure f = new Figure();
@@ -219,8 +222,6 @@ namespace vector_cnc
                     }
                 }
                 f.figs = l.ToArray();
-
-                SaveStateForUndo();
 
                 // Removes the higher index first. Removing the lower one first would shift the
                 // list, and F[figs_count[1]] would then point at the wrong figure.
@@ -444,6 +445,7 @@ namespace vector_cnc
                         // not counted again.
                         if (mill_order_indx.Count == F.Count)
                         {
+                            SaveStateForUndo();
                             MessageBox.Show(ArrangeFiguresByIndexes(), "Information", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
                             status_var = 0;
                             SelectAllFigures(false);
@@ -971,14 +973,25 @@ namespace vector_cnc
                 combinedPoints.AddRange(p2.Reverse());
             }
 
-            // Only the tool diameter and feed carry over. All other settings of the new figure
-            // keep their defaults.
+            // The new figure takes all tool and shape settings from the first figure, as a join at
+            // points does.
             Figure newFig = new Figure
             {
                 selected = false,
                 figs = combinedPoints.ToArray(),
                 tooldiameter = selected[0].tooldiameter,
-                tool_feed = selected[0].tool_feed
+                tool_feed = selected[0].tool_feed,
+                tool_d_compensate = selected[0].tool_d_compensate,
+                depth = selected[0].depth,
+                depth_pass = selected[0].depth_pass,
+                x_centre = selected[0].x_centre,
+                y_centre = selected[0].y_centre,
+                x_size = selected[0].x_size,
+                y_size = selected[0].y_size,
+                figure = selected[0].figure,
+                radius = selected[0].radius,
+                start_angle = selected[0].start_angle,
+                end_angle = selected[0].end_angle
             };
 
 
@@ -1009,6 +1022,10 @@ namespace vector_cnc
             // 2500.
             double distanceDbUnits = distanceMm * 1000.0;
 
+            // The joins below change F, so it is saved for undo first; the repaint that Invalidate
+            // asks for runs once they are done.
+            SaveStateForUndo();
+            pictureBox1.Invalidate();
 
             for (int i = 0; i < F.Count - 1; i++)
             {

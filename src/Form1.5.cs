@@ -348,7 +348,9 @@ namespace vector_cnc
                                         // Aperture sizes are converted to millimetres here, so
                                         // every later step works in mm.
                                         if (gerb_inch) tmp_f = (float)(tmp_f * 25.4);
-                                        tmp_apertura.x = tmp_f;
+                                        // A circle with a hole size ("C,0.8X0.3*") keeps its
+                                        // radius in x, as a circle without one does.
+                                        tmp_apertura.x = tmp_apertura.figura == "C" ? tmp_f / 2 : tmp_f;
 
                                         // select y
                                         comma_index = lines[i].IndexOf("*");
@@ -430,6 +432,8 @@ namespace vector_cnc
                             }
                             // A G04 line is a comment and draws nothing.
                             if (lines[i].Substring(0, 3) == "G04") skip_this_line = true;
+                            // G54 only announces the aperture select that follows it ("G54D30*").
+                            if (lines[i].StartsWith("G54D")) lines[i] = lines[i].Substring(3);
                         }
 
                         if (!skip_this_line)
@@ -520,8 +524,10 @@ namespace vector_cnc
                                         plot_apertura(current_aperture, aperturis, x_position, y_position);
                                     }
 
-                                    // new track from old x,y to new x,y position
-                                    if (tmp_s == "D01" || lines[i].Substring(lines[i].Length - 1, 1) == "*")
+                                    // new track from old x,y to new x,y position; a coordinate line
+                                    // (X, Y or G first) without a D code draws one too, while
+                                    // aperture macro lines do not
+                                    if (tmp_s == "D01" || (lines[i].Substring(lines[i].Length - 1, 1) == "*" && "XYG".IndexOf(lines[i][0]) != -1))
                                     {
                                         Point aux = new Point();
 

@@ -336,9 +336,8 @@ namespace vector_cnc
                         reader.ReadInt32();
                         int count = reader.ReadInt32();
                         int n = 0;
-                        // The do-while runs its body once even when count is 0, so a file whose
-                        // header count is zero still tries to read one figure and usually lands in
-                        // the catch.
+                        // A file whose header count is zero holds no figure to read.
+                        if (count > 0)
                         do
                         {
                             Figure fig = new Figure();

@@ -68,7 +68,8 @@ namespace vector_cnc
             // The combo box holds more entries than there are figures, so its index cannot be
             // trusted against F.
             if (obj_num_box.Items.Count > F.Count) return;
-            if (F == null || F.Count == 0)
+            // SelectedIndex is -1 when nothing is picked in the combo box.
+            if (F == null || F.Count == 0 || obj_num_box.SelectedIndex < 0)
                 return;
 
             double minX = double.MaxValue;
@@ -76,8 +77,6 @@ namespace vector_cnc
             double maxX = double.MinValue;
             double maxY = double.MinValue;
 
-            // SelectedIndex is -1 when nothing is picked in the combo box, and indexing F with it
-            // would throw.
             Figure fig = F[obj_num_box.SelectedIndex];
 
             if (fig.figs == null || fig.figs.Length == 0)
@@ -641,8 +640,8 @@ namespace vector_cnc
                     }
                     while (sr.EndOfStream == false);
                     sr.Close();
-                    // Pieces that were cut again at deeper passes are merged into one figure with
-                    // a pass count.
+                    // Pieces that were cut again at deeper passes are merged into one figure whose
+                    // depth_pass is the depth of one of those passes.
                     check_equal_objects();
                 }
             }
@@ -722,6 +721,10 @@ namespace vector_cnc
                 i++;
             }
             while (i < F.Count - 1);
+
+            // The exporters read depth_pass as the depth of one pass in mm, so a merged figure's
+            // pass count becomes its depth divided by that count; a figure cut once keeps 1.
+            foreach (Figure f in F) if (f.depth_pass > 1) f.depth_pass = Math.Abs(f.depth) / f.depth_pass;
         }
 
         /// <summary>

@@ -147,11 +147,16 @@ namespace vector_cnc.Tests
             using (Form1 form = UI.Open())
             {
                 UI.F.AddRange(new[] { UI.Fig(0, 0, 10, 0), UI.Fig(10.5, 0, 20, 0) });
+                UI.F[0].depth = 2; UI.F[0].depth_pass = 0.5; UI.F[0].tool_d_compensate = 2;
                 Run(form, "JoinObj_Distance", UI.Fill("Cancel", ("DistanceMm", "1")));
                 Run(form, "JoinObj_Distance", UI.Ok);
                 Assert.Equal(2, UI.F.Count);
                 Run(form, "JoinObj_Distance", UI.Fill("OK", ("DistanceMm", "1")));
-                Assert.Equal(Pts(0, 0, 10, 0, 10.5, 0, 20, 0), UI.F.Single().figs);
+                Form1.Figure f = UI.F.Single();
+                Assert.Equal(Pts(0, 0, 10, 0, 10.5, 0, 20, 0), f.figs);
+                Assert.Equal((2.0, 0.5, 2), (f.depth, f.depth_pass, f.tool_d_compensate));
+                UI.Click(form, "Undo_btn");
+                Assert.Equal(2, UI.F.Count);
             }
         }
 

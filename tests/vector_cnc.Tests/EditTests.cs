@@ -120,6 +120,46 @@ namespace vector_cnc.Tests
                             UI.Mouse(form, on, MouseButtons.Left, 5, y);
                 }, UI.Ok);
                 Assert.Equal(new[] { figs[1], figs[0], figs[2] }, UI.F);
+                UI.Click(form, "Undo_btn");
+                Assert.Equal(figs.Select(f => f.figs), UI.F.Select(f => f.figs));
+            }
+        }
+
+        [Fact]
+        public void Join_at_the_start_points_of_two_figures_after_an_empty_one_and_Undo_gives_both_back()
+        {
+            using (Form1 form = UI.Open())
+            {
+                UI.F.AddRange(new[] { new Form1.Figure(), UI.Fig(10, 10, 30, 10), UI.Fig(10, 20, 30, 20, 30, 30) });
+                UI.Click(form, "work_pt_btn");
+                UI.Click(form, "btn_pts_join");
+                for (int k = 1; k <= 2; k++)
+                {
+                    UI.Mouse(form, "OnMouseMove", MouseButtons.None, 10, 10 * k);
+                    UI.Get<PictureBox>(form, "pictureBox1").Refresh();
+                    Assert.Equal(k + " / 0", UI.Get<Label>(form, "hoverFig_lbl").Text);
+                    Assert.Equal(k + 1 + "", UI.Get<Label>(form, "pts_count_lbl").Text);
+                    UI.Mouse(form, "OnMouseDown", MouseButtons.Left, 10, 10 * k);
+                    UI.Mouse(form, "OnMouseUp", MouseButtons.Left, 10, 10 * k);
+                }
+                Assert.Equal(UI.Fig(30, 10, 10, 10, 10, 20, 30, 20, 30, 30).figs, UI.F[1].figs);
+                UI.Click(form, "Undo_btn");
+                Assert.Equal(new[] { UI.Fig(10, 10, 30, 10).figs, UI.Fig(10, 20, 30, 20, 30, 30).figs }, UI.F.Skip(1).Select(f => f.figs));
+            }
+        }
+
+        [Fact]
+        public void Jump_selects_the_figure_picked_in_the_list_and_does_nothing_before_one_is_picked()
+        {
+            using (Form1 form = UI.Open())
+            {
+                UI.F.Add(UI.Fig(100, 100, 120, 110));
+                UI.Click(form, "jump_to_obj_btn");
+                Assert.False(UI.F[0].selected);
+                UI.Get<PictureBox>(form, "pictureBox1").Refresh();
+                Assert.Equal(0, UI.Get<ComboBox>(form, "obj_num_box").SelectedIndex);
+                UI.Click(form, "jump_to_obj_btn");
+                Assert.True(UI.F[0].selected);
             }
         }
 

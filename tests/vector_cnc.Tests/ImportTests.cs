@@ -34,16 +34,18 @@ namespace vector_cnc.Tests
         }
 
         [Fact]
-        public void Gerber_in_mm_gives_a_closed_pad_circle_and_a_closed_track_outline()
+        public void Gerber_in_mm_gives_closed_pad_circles_and_a_closed_track_outline()
         {
             using (Form1 form = UI.Open())
                 try
                 {
                     Settings(form, false, 1);
-                    Import(form, "importGerberToolStripMenuItem", "board.gbr", "%FSLAX23Y23*%\n%MOMM*%\n%ADD10C,0.8*%\n%ADD11C,0.5*%\n"
-                        + "D10*\nX5000Y5000D03*\nG04 Layer: Top, X and Y in mm*\nD11*\nX10000Y5000D02*\nX20000Y5000D01*\nM02*\n");
-                    Assert.Equal(2, UI.F.Count);
+                    Import(form, "importGerberToolStripMenuItem", "board.gbr", "%FSLAX23Y23*%\n%MOMM*%\n%ADD10C,0.8*%\n%ADD11C,0.5*%\n%ADD30C,1.0*%\n"
+                        + "D10*\nX5000Y5000D03*\nG04 Layer: Top, X and Y in mm*\n%AMBOX*\n0 Box of X by Y*\n21,1,$1,$2,0,0,0*\n%\n"
+                        + "D11*\nX10000Y5000D02*\nX20000Y5000D01*\nG54D30*\nX30000Y5000D03*\nM02*\n");
+                    Assert.Equal(3, UI.F.Count);
                     Circle(UI.F[0], 5, 5, 0.4);
+                    Circle(UI.F[2], 30, 5, 0.5);
                     Form1.Figure t = UI.F[1];
                     Closed(t);
                     Assert.Equal(Form1.Ftrack, t.figure);
@@ -112,7 +114,7 @@ namespace vector_cnc.Tests
         }
 
         [Fact]
-        public void GCode_with_two_passes_over_one_square_gives_one_figure_of_two_passes()
+        public void GCode_with_two_passes_over_one_square_gives_one_figure_cut_1_mm_a_pass()
         {
             using (Form1 form = UI.Open())
             {
@@ -120,7 +122,7 @@ namespace vector_cnc.Tests
                 Import(form, "importGCodeToolStripMenuItem", "square.nc", "G0 Z5\nG0 X0 Y0\nG1 Z-1\n" + square + "G1 Z-2\n" + square + "G0 Z5\n");
                 Form1.Figure f = UI.F.Single();
                 Assert.Equal(UI.Fig(0, 0, 10, 0, 10, 10, 0, 10, 0, 0).figs, f.figs);
-                Assert.Equal(2, f.depth_pass);
+                Assert.Equal(1, f.depth_pass);
             }
         }
 
