@@ -973,26 +973,11 @@ namespace vector_cnc
                 combinedPoints.AddRange(p2.Reverse());
             }
 
-            // The new figure takes all tool and shape settings from the first figure, as a join at
-            // points does.
-            Figure newFig = new Figure
-            {
-                selected = false,
-                figs = combinedPoints.ToArray(),
-                tooldiameter = selected[0].tooldiameter,
-                tool_feed = selected[0].tool_feed,
-                tool_d_compensate = selected[0].tool_d_compensate,
-                depth = selected[0].depth,
-                depth_pass = selected[0].depth_pass,
-                x_centre = selected[0].x_centre,
-                y_centre = selected[0].y_centre,
-                x_size = selected[0].x_size,
-                y_size = selected[0].y_size,
-                figure = selected[0].figure,
-                radius = selected[0].radius,
-                start_angle = selected[0].start_angle,
-                end_angle = selected[0].end_angle
-            };
+            // The new figure is a copy of the first figure, so it keeps all its tool and shape
+            // settings, with the combined points.
+            Figure newFig = CloneFigures(new List<Figure> { selected[0] })[0];
+            newFig.selected = false;
+            newFig.figs = combinedPoints.ToArray();
 
 
             // Remove old figures and add new one
