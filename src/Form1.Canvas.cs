@@ -73,7 +73,7 @@ namespace vector_cnc
                 if (f.selected)
                 {
                     j++;
-                    if (status_var == 1)
+                    if (status_var == status_mill_order)
                         c = Color.LightGreen;
                     else
                         c = Color.Red;
@@ -227,7 +227,7 @@ namespace vector_cnc
 
                     // In point or segment mode the hovered figure is drawn in blue, so the red
                     // hover marks drawn later stand out against it.
-                    if (f == hoverFigure && (obj_pt_segment == 2 || obj_pt_segment == 1))
+                    if (f == hoverFigure && (obj_pt_segment == pt || obj_pt_segment == segment))
                     {
                         p11 = new SolidBrush(Color.Blue);
                         pn = new Pen(Color.Blue, 2f / scale);
@@ -255,7 +255,7 @@ namespace vector_cnc
 
                     // In point mode every vertex gets a marker; the first point was drawn just
                     // above.
-                    if (obj_pt_segment == 2)
+                    if (obj_pt_segment == pt)
                     {
                        
                             for (int j1 = 1; j1 < pts.Length ; j1++)
@@ -273,7 +273,7 @@ namespace vector_cnc
 
                     if (f == hoverFigure)
                     {
-                        if (obj_pt_segment == 1)
+                        if (obj_pt_segment == segment)
                         {
                             // hover_point and hover_point1 are the ends of the hovered segment.
                             // Both are checked against the length because the figure may have
@@ -303,7 +303,7 @@ namespace vector_cnc
                             }
                         }
 
-                        if (obj_pt_segment == 2)
+                        if (obj_pt_segment == pt)
                         {
                             // The ring has an 18 pixel diameter, three times the point marker, so
                             // the hovered vertex is easy to see.
@@ -351,7 +351,7 @@ namespace vector_cnc
 
             // Mode 3 is the join at a point: once the first point is picked it is ringed in
             // orange, with a rubber-band line to the mouse.
-            if (status_var == 3)
+            if (status_var == status_point_join_obj)
             {
                 if (Join_obj_indx >= 0 && Join_obj_indx < F.Count)
                 {
@@ -872,7 +872,7 @@ namespace vector_cnc
 
                 // While status_var is 1 a left press starts no box selection, and the pivot clicks
                 // below are ignored.
-                if (status_var != 1)
+                if (status_var != status_mill_order)
                 {
                     isDragging = true;
                 }
@@ -884,7 +884,7 @@ namespace vector_cnc
                 Cursor = Cursors.Hand;
             }
 
-            if (status_var == 1)
+            if (status_var == status_mill_order)
             {
                 return;
             }
@@ -930,7 +930,7 @@ namespace vector_cnc
             // Hover detection runs on every move, even while panning or dragging.
             draw_hover_object(e);
 
-            if (status_var == 1)
+            if (status_var == status_mill_order)
             {
                 Cursor = Cursors.Cross;
                 return;
@@ -946,19 +946,19 @@ namespace vector_cnc
         private void PictureBox1_MouseUp(object sender, MouseEventArgs e)
         {
 
-            if (e.Button == MouseButtons.Left && isDragging && status_var != 1)
+            if (e.Button == MouseButtons.Left && isDragging && status_var != status_mill_order)
             {
                 isDragging = false;
 
-                if (obj_pt_segment == 0)
+                if (obj_pt_segment == obj)
                 {
 
                     // A drag of 4 pixels or less on both axes counts as a click and selects
                     // nothing.
-                    if ((Math.Abs(dragEnd.X - dragStart.X) > 4) || (Math.Abs(dragEnd.Y - dragStart.Y) > 4))
+                    if ((Math.Abs(dragEnd.X - dragStart.X) > DragThreshold) || (Math.Abs(dragEnd.Y - dragStart.Y) > DragThreshold))
                     {
                         // select or join figures in rectangle
-                        if (status_var != 2)
+                        if (status_var != status_select_join_obj)
                         {
                             SelectFiguresInRectangle();
                         }
@@ -971,9 +971,9 @@ namespace vector_cnc
                     pictureBox1.Invalidate();
                 }
 
-                if (obj_pt_segment == 2)
+                if (obj_pt_segment == pt)
                 {
-                    if (status_var == 3)
+                    if (status_var == status_point_join_obj)
                     {
                         // join figures at point
                         if (hover_obekt_indx != -1 && hover_pt_indx!=-1)
@@ -1140,7 +1140,7 @@ namespace vector_cnc
                 menubox.Items.Add("Objects in mouse range");
                 menubox.Items.Add(" ");
                 menu_available = 1;
-                if (obj_pt_segment != 2)
+                if (obj_pt_segment != pt)
             
                 {
                     // Only the submenu that fits the hover mode stays visible: points in mode 2,
@@ -1162,7 +1162,7 @@ namespace vector_cnc
                     }
                 }
 
-                if (obj_pt_segment != 1)
+                if (obj_pt_segment != segment)
                 {
                     Points_menu.Items[Points_menu.Items.IndexOfKey("deleteToolStripMenuItem1")].Visible = false;
 
@@ -1179,7 +1179,7 @@ namespace vector_cnc
 
                 }
 
-                if (obj_pt_segment != 0)
+                if (obj_pt_segment != obj)
                 {
                     Points_menu.Items[Points_menu.Items.IndexOfKey("objectToolStripMenuItem")].Visible = false;
 

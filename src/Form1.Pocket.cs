@@ -892,16 +892,16 @@ namespace vector_cnc
             {
                 switch (Form1.poli_union_flag)
                 {
-                    case 1:
+                    case p_union:
                         cl2.Execute(ClipperLib.ClipType.ctUnion, res000, ClipperLib.PolyFillType.pftNonZero, ClipperLib.PolyFillType.pftNonZero);
                         break;
-                    case 2:
+                    case p_differ:
                         cl2.Execute(ClipperLib.ClipType.ctDifference, res000, ClipperLib.PolyFillType.pftNonZero, ClipperLib.PolyFillType.pftNonZero);
                         break;
-                    case 4:
+                    case p_intersect:
                         cl2.Execute(ClipperLib.ClipType.ctIntersection, res000, ClipperLib.PolyFillType.pftNonZero, ClipperLib.PolyFillType.pftNonZero);
                         break;
-                    case 3:
+                    case p_xor:
                         cl2.Execute(ClipperLib.ClipType.ctXor, res000, ClipperLib.PolyFillType.pftNonZero, ClipperLib.PolyFillType.pftNonZero);
                         break;
                 }

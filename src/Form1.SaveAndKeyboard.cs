@@ -728,7 +728,7 @@ namespace vector_cnc
             {
                 switch (obj_pt_segment)
                 {
-                    case 0:
+                    case obj:
                         if (e.KeyCode == Keys.Delete) del_obj_strip_menu();          // delete
                         if (e.KeyCode == Keys.R) reverse_obj_strip_menu(1);  //reverse
                         if (e.KeyCode == Keys.P) EditSelectedFigures(1);       // position
@@ -742,7 +742,7 @@ namespace vector_cnc
                         if (e.KeyCode == Keys.W) close_obj_strip_menu(1);
 
                         break;
-                    case 2:
+                    case pt:
                         if (e.KeyCode == Keys.A) PivotA_strip_menu();         // pivotA
                         if (e.KeyCode == Keys.B) PivotB_strip_menu();         // pivotB
                         if (e.KeyCode == Keys.O) placeOrigin_strip_menu();    // origin
@@ -751,7 +751,7 @@ namespace vector_cnc
                         if (e.KeyCode == Keys.P) pointpos_strip_menu(); // point position
 
                         break;
-                    case 1:
+                    case segment:
                         if (e.KeyCode == Keys.Delete) del_segment_strip_menu();  //delete segment
 
 
@@ -794,7 +794,7 @@ namespace vector_cnc
             // In join mode, Escape drops the half-picked join point without leaving the mode.
             if (e.KeyCode == Keys.Escape)
             {
-                if (status_var == 3)
+                if (status_var == status_point_join_obj)
                 {
                     Join_obj_indx = -1;
                     Join_obj_pindx = -1;
@@ -829,7 +829,7 @@ namespace vector_cnc
 
         private void work_obj_btn_Click(object sender, EventArgs e)
         {
-            obj_pt_segment = 0;
+            obj_pt_segment = obj;
             work_obj_btn.BackgroundImage = vector_cnc.Properties.Resources.objp;
             work_pt_btn.BackgroundImage = vector_cnc.Properties.Resources.point;
             work_seg_btn.BackgroundImage = vector_cnc.Properties.Resources.segm;
@@ -837,7 +837,7 @@ namespace vector_cnc
 
         private void work_pt_btn_Click(object sender, EventArgs e)
         {
-            obj_pt_segment = 2;
+            obj_pt_segment = pt;
             work_obj_btn.BackgroundImage = vector_cnc.Properties.Resources.obj;
             work_pt_btn.BackgroundImage = vector_cnc.Properties.Resources.pointp;
             work_seg_btn.BackgroundImage = vector_cnc.Properties.Resources.segm;
@@ -845,7 +845,7 @@ namespace vector_cnc
 
         private void work_seg_btn_Click(object sender, EventArgs e)
         {
-            obj_pt_segment = 1;
+            obj_pt_segment = segment;
             work_obj_btn.BackgroundImage = vector_cnc.Properties.Resources.obj;
             work_pt_btn.BackgroundImage = vector_cnc.Properties.Resources.point;
             work_seg_btn.BackgroundImage = vector_cnc.Properties.Resources.segmp;
@@ -853,19 +853,19 @@ namespace vector_cnc
         private void btn_pts_join_Click(object sender, EventArgs e)
         {
             // Join can only be toggled from the idle state (0) or from join mode itself (3).
-            if ((status_var != 0) && (status_var != 3)) return; //dont allow join w/o SML mode
+            if ((status_var != status_free) && (status_var != status_point_join_obj)) return; //dont allow join w/o SML mode
 
-            if (status_var != 3)
+            if (status_var != status_point_join_obj)
             {
                 // Entering join mode clears any earlier partial pick.
                 Join_obj_indx = -1;
                 Join_obj_pindx = -1;
-                status_var = 3;
+                status_var = status_point_join_obj;
                 btn_pts_join.BackgroundImage = vector_cnc.Properties.Resources.j4;
             }
             else
             {
-                status_var = 0;
+                status_var = status_free;
                 btn_pts_join.BackgroundImage = vector_cnc.Properties.Resources.j3;
             }
         }
@@ -961,16 +961,16 @@ namespace vector_cnc
         {
             switch (e.NewValue)
             {
-                case 0:
+                case status_free:
                     status_lbl.Text = "Status :";
                     break;
-                case 1:
+                case status_mill_order:
                     status_lbl.Text = ("Status : Sequentially select the objects in the milling order");
                     break;
-                case 2:
+                case status_select_join_obj:
                     status_lbl.Text = ("Status : Select end points of object(s) to connect");
                     break;
-                case 3:
+                case status_point_join_obj:
                     status_lbl.Text = ("Status : Select two points to join");
                     break;
                 default:

@@ -262,7 +262,7 @@ namespace vector_cnc
 
             // Converts a 3-pixel pick radius into world units. At a scale of 2 pixels per unit,
             // the radius is 1.5 units.
-            double pickTol = 3.0 / scale;
+            double pickTol = SelectionTolerancePixels / scale;
 
             // Walks the list from the end, so the figure added last is hit first, and only one
             // figure is toggled per click.
@@ -421,7 +421,7 @@ namespace vector_cnc
                 return;
 
             PointF p = ScreenToWorld(e.Location);
-            double tol = 3.0 / scale;
+            double tol = SelectionTolerancePixels / scale;
 
             for (int fi = F.Count - 1; fi >= 0; fi--)
             {
@@ -431,12 +431,12 @@ namespace vector_cnc
                 {
                     // status_var 0 toggles selection. status_var 1 is ordering mode, where each
                     // click appends the figure's index as the next in the milling order.
-                    if (status_var == 0)
+                    if (status_var == status_free)
                     {
                         fig.selected = !fig.selected;
                     }
                     else 
-                    if (status_var == 1)
+                    if (status_var == status_mill_order)
                     {
                         fig.selected = true;
                         if (!mill_order_indx.Contains(fi)) mill_order_indx.Add(fi);
@@ -447,7 +447,7 @@ namespace vector_cnc
                         {
                             SaveStateForUndo();
                             MessageBox.Show(ArrangeFiguresByIndexes(), "Information", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
-                            status_var = 0;
+                            status_var = status_free;
                             SelectAllFigures(false);
                         }
                     }
@@ -510,7 +510,7 @@ namespace vector_cnc
                 return;
 
             PointF wpos = ScreenToWorld(e.Location);
-            double tolerance = 3.0 / scale;
+            double tolerance = SelectionTolerancePixels / scale;
 
             Figure bestFig = null;
             double bestDist = double.MaxValue;

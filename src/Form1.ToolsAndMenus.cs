@@ -765,15 +765,15 @@ namespace vector_cnc
         {
             // Join mode can only be toggled from the idle state (0) or from join mode itself (2);
             // other modes block the switch.
-            if (status_var != 0 && status_var != 2) return;
-            if (status_var != 2)
+            if (status_var != status_free && status_var != status_select_join_obj) return;
+            if (status_var != status_select_join_obj)
             {
-                status_var = 2;
+                status_var = status_select_join_obj;
                 btn_select_join.BackgroundImage = Properties.Resources.j2;
             }
             else
             {
-                status_var = 0;
+                status_var = status_free;
                 btn_select_join.BackgroundImage = Properties.Resources.j1;
             }
         }
@@ -849,7 +849,7 @@ namespace vector_cnc
 
         private void DEL_btn_Click(object sender, EventArgs e)
         {
-            if (this.status_var != 0) return;
+            if (this.status_var != status_free) return;
             delete_selected();
         }
 
