@@ -344,7 +344,7 @@ namespace vector_cnc
         private PointF WorldToScreen(PointF w)
         {
             // World units are scaled and shifted to screen pixels; there is no Y flip here.
-            return new PointF((float)(w.X * scale + offset.X), (float)(w.Y * scale + offset.Y));
+            return new PointF(w.X * scale + offset.X, w.Y * scale + offset.Y);
         }
         //draw simbol origin 0,0
         private void DrawOriginSymbol(Graphics g)
@@ -755,7 +755,7 @@ namespace vector_cnc
             {
                 if (tool.ShowDialog(this) == DialogResult.OK)
                 {
-                    double dtool = (double)tool.FtoolD;
+                    double dtool = tool.FtoolD;
 
                     // Generăm calea de offset
                     ofset = this.generate_ofset_path(F[ind], dtool * 1000, tool.flag);

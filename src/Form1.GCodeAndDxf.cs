@@ -1092,9 +1092,9 @@ namespace vector_cnc
             {
                 foreach (var p in path)
                 {
-                    x = ((double)p.X) / 1000.0;
-                    y = ((double)p.Y) / 1000.0;
-                    double z = (double)p.Z;
+                    x = p.X / 1000.0;
+                    y = p.Y / 1000.0;
+                    double z = p.Z;
                     // XY is converted to millimetres. Z is already in millimetres.
                     fileRec.WriteLine("G1 X" + x.ToString("0.000") + " Y" + y.ToString("0.000") + " Z" + z.ToString("0.000"));
                 }

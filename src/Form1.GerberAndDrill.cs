@@ -265,7 +265,7 @@ namespace vector_cnc
             }
             else
             {
-                d_result = (double)result;
+                d_result = result;
             }
             if (inch) d_result *= 25.4;
             return (float)d_result;
@@ -1015,7 +1015,7 @@ namespace vector_cnc
             new_d_result = result;
             // The inch factor is the single-precision value of 25.4, so it is applied before
             // dividing by the decimal scale.
-            if (drl_inch) new_d_result *= 25.3999996185302734375;
+            if (drl_inch) new_d_result *= 25.4f;
 
             new_d_result /= (float)Math.Pow(10, drl_dec_val);
             return (float)new_d_result;
@@ -1127,8 +1127,8 @@ namespace vector_cnc
 
                     foreach (Point p in f.figs)
                     {
-                        double x = (double)p.X / 1000.0f;
-                        double y = (double)p.Y / 1000.0f;
+                        double x = p.X / 1000.0;
+                        double y = p.Y / 1000.0;
                         if (x < selection_min_x) selection_min_x = x;
                         if (x > selection_max_x) selection_max_x = x;
                         if (y < selection_min_y) selection_min_y = y;
@@ -1353,7 +1353,7 @@ namespace vector_cnc
                 {
                     // -1 is the initial value when several figures are chosen and no single depth
                     // applies.
-                    m = -1.0f; ;
+                    m = -1;
                     if (Figs.Count == 1)
                     {
                         m = F[Figs[0]].depth;

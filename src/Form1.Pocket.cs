@@ -94,8 +94,8 @@ namespace vector_cnc
             do
             {
                 im_pLo = new ClipperLib.IntPoint();
-                im_pLo.X = (Int32)(obj1List[cotr1].X );
-                im_pLo.Y = (Int32)(obj1List[cotr1].Y);
+                im_pLo.X = obj1List[cotr1].X;
+                im_pLo.Y = obj1List[cotr1].Y;
                 listTelo1.Add(im_pLo);
                 cotr1++;
             }
@@ -104,8 +104,8 @@ namespace vector_cnc
             do
             {
                 im_pLo = new ClipperLib.IntPoint();
-                im_pLo.X = (Int32)(obj2List[cotr1].X );
-                im_pLo.Y = (Int32)(obj2List[cotr1].Y);
+                im_pLo.X = obj2List[cotr1].X;
+                im_pLo.Y = obj2List[cotr1].Y;
                 listTelo2.Add(im_pLo);
                 cotr1++;
             }
@@ -140,8 +140,8 @@ namespace vector_cnc
             do
             {
                 im_pLo = new ClipperLib.IntPoint();
-                im_pLo.X = (Int32)(obj1List[cotr1].X );
-                im_pLo.Y = (Int32)(obj1List[cotr1].Y );
+                im_pLo.X = obj1List[cotr1].X;
+                im_pLo.Y = obj1List[cotr1].Y;
                 listTelo1.Add(im_pLo);
                 cotr1++;
             }
@@ -150,8 +150,8 @@ namespace vector_cnc
             do
             {
                 im_pLo = new ClipperLib.IntPoint();
-                im_pLo.X = (Int32)(obj2List[cotr1].X );
-                im_pLo.Y = (Int32)(obj2List[cotr1].Y );
+                im_pLo.X = obj2List[cotr1].X;
+                im_pLo.Y = obj2List[cotr1].Y;
                 listTelo2.Add(im_pLo);
                 cotr1++;
             }
@@ -191,8 +191,8 @@ namespace vector_cnc
             do
             {
                 im_pLo = new ClipperLib.IntPoint();
-                im_pLo.X = (Int32)(inarray[cotr1].X);
-                im_pLo.Y = (Int32)(inarray[cotr1].Y);
+                im_pLo.X = inarray[cotr1].X;
+                im_pLo.Y = inarray[cotr1].Y;
                 listTelo.Add(im_pLo);
                 cotr1++;
             }
@@ -204,13 +204,13 @@ namespace vector_cnc
             switch (posoka)
             {
                 case 0:
-                    co.Execute(ref Result1, (double)0);
+                    co.Execute(ref Result1, 0);
                     break;
                 case 1:
-                    co.Execute(ref Result1, (double)-dtool / 2);
+                    co.Execute(ref Result1, -dtool / 2);
                     break;
                 case 2:
-                    co.Execute(ref Result1, (double)+dtool / 2);
+                    co.Execute(ref Result1, +dtool / 2);
                     break;
             }
             if (Result1.Count == 0)
@@ -225,8 +225,8 @@ namespace vector_cnc
                     System.Drawing.Point im_pLoa = new System.Drawing.Point();
                     im_pLo = new ClipperLib.IntPoint();
                     im_pLo = Result1[cotr1][cotr2];
-                    im_pLoa.X = (Int32)(im_pLo.X);
-                    im_pLoa.Y = (Int32)(im_pLo.Y);
+                    im_pLoa.X = (int)im_pLo.X;
+                    im_pLoa.Y = (int)im_pLo.Y;
                     obek1.Add(im_pLoa);
                     cotr2++;
                 }
@@ -276,8 +276,8 @@ namespace vector_cnc
             do
             {
                 System.Drawing.Point imp1 = new System.Drawing.Point();
-                imp1.X = (int)F[fnum].figs[cotr].X;
-                imp1.Y = (int)F[fnum].figs[cotr].Y;
+                imp1.X = F[fnum].figs[cotr].X;
+                imp1.Y = F[fnum].figs[cotr].Y;
                 objList.Add(imp1);
                 cotr++;
             } while (cotr < F[fnum].figs.Length);
@@ -305,8 +305,8 @@ namespace vector_cnc
             do
             {
                 imp1 = new ClipperLib.IntPoint();
-                imp1.X = (Int32)(obj1[cotr1].X);
-                imp1.Y = (Int32)(obj1[cotr1].Y);
+                imp1.X = obj1[cotr1].X;
+                imp1.Y = obj1[cotr1].Y;
                 listTelo1.Add(imp1);
                 cotr1++;
             } while (cotr1 < obj1.Count);
@@ -314,8 +314,8 @@ namespace vector_cnc
             do
             {
                 imp1 = new ClipperLib.IntPoint();
-                imp1.X = (Int32)(obj2[cotr1].X);
-                imp1.Y = (Int32)(obj2[cotr1].Y );
+                imp1.X = obj2[cotr1].X;
+                imp1.Y = obj2[cotr1].Y;
                 listTelo2.Add(imp1);
                 cotr1++;
             } while (cotr1 < obj2.Count);
@@ -360,18 +360,18 @@ namespace vector_cnc
                 do
                 {
                     imp1l = new System.Drawing.Point();
-                    imp1l.X = (Int32)(In[cotr1][cotr].X);
-                    imp1l.Y = (Int32)(In[cotr1][cotr].Y);
+                    imp1l.X = (int)In[cotr1][cotr].X;
+                    imp1l.Y = (int)In[cotr1][cotr].Y;
                     obekt1.Add(imp1l);
                     cotr++;
                 } while (cotr < In[cotr1].Count);
                 x1 = imp1l.X;
                 y1 = imp1l.Y;
-                if (x1 != (Int32)(In[cotr1][0].X) || y1 != (Int32)(In[cotr1][0].Y))
+                if (x1 != (int)In[cotr1][0].X || y1 != (int)In[cotr1][0].Y)
                 {
                     imp1l = new Point();
-                    imp1l.X = (Int32)(In[cotr1][0].X);
-                    imp1l.Y = (Int32)(In[cotr1][0].Y);
+                    imp1l.X = (int)In[cotr1][0].X;
+                    imp1l.Y = (int)In[cotr1][0].Y;
                     obekt1.Add(imp1l);
                 }
                 Result.Add(obekt1);
@@ -426,8 +426,8 @@ namespace vector_cnc
             do
             {
                 im = new Point();
-                im.X = (int)source.figs[cotr].X;
-                im.Y = (int)source.figs[cotr].Y;
+                im.X = source.figs[cotr].X;
+                im.Y = source.figs[cotr].Y;
                 objToTest.Add(im);
                 cotr++;
             } while (cotr < source.figs.Length);// kopiram inp figura - end
@@ -447,8 +447,8 @@ namespace vector_cnc
                     do
                     {
                         im = new Point();
-                        im.X = (int)F[cotr].figs[cotr1].X;
-                        im.Y = (int)F[cotr].figs[cotr1].Y;
+                        im.X = F[cotr].figs[cotr1].X;
+                        im.Y = F[cotr].figs[cotr1].Y;
                         obj1List.Add(im);
                         cotr1++;
                     } while (cotr1 < F[cotr].figs.Length);
@@ -839,8 +839,6 @@ namespace vector_cnc
         /// </summary>
         private bool CombineObjectsGerber(int o1, int o2, int figtip, bool tipoverride, int parameter, int par1)
         {
-            // A scale of 1 means the coordinates go to Clipper as they are.
-            double scale1 = 1;
             this.figs_cur = new System.Collections.Generic.List<Point>();
             Point im;
             System.Collections.Generic.List<ClipperLib.IntPoint> listTelo1 = new System.Collections.Generic.List<ClipperLib.IntPoint>(F[o1].figs.Length);
@@ -852,8 +850,8 @@ namespace vector_cnc
             do
             {
                 im_pLo = new ClipperLib.IntPoint();
-                im_pLo.X = (Int32)((F[o1].figs[cotr1].X * scale1));
-                im_pLo.Y = (Int32)((F[o1].figs[cotr1].Y * scale1));
+                im_pLo.X = F[o1].figs[cotr1].X;
+                im_pLo.Y = F[o1].figs[cotr1].Y;
                 listTelo1.Add(im_pLo);
                 cotr1++;
             }
@@ -862,8 +860,8 @@ namespace vector_cnc
             do
             {
                 im_pLo = new ClipperLib.IntPoint();
-                im_pLo.X = (Int32)((F[o2].figs[cotr1].X * scale1));
-                im_pLo.Y = (Int32)((F[o2].figs[cotr1].Y * scale1));
+                im_pLo.X = F[o2].figs[cotr1].X;
+                im_pLo.Y = F[o2].figs[cotr1].Y;
                 listTelo2.Add(im_pLo);
                 cotr1++;
             }
@@ -927,14 +925,14 @@ namespace vector_cnc
                     {
                         im_pLo.X = res000[cotr][nizi].X;
                         im_pLo.Y = res000[cotr][nizi].Y;
-                        im = new System.Drawing.Point((Int32)((Int32)(im_pLo.X / scale1)), (Int32)((Int32)(im_pLo.Y / scale1)));
+                        im = new System.Drawing.Point((int)im_pLo.X, (int)im_pLo.Y);
                         this.figs_cur.Add(im);
                         nizi++;
                     }
                     while (nizi < res000[cotr].Count);
                     // The first point is appended to close each ring, because Clipper returns
                     // rings without the closing point.
-                    im = new System.Drawing.Point((Int32)(this.figs_cur[0].X), (Int32)(this.figs_cur[0].Y));
+                    im = this.figs_cur[0];
                     this.figs_cur.Add(im);
                     Figure figperec;
                     figperec = new Figure();

@@ -406,11 +406,11 @@ namespace vector_cnc
                 {
 
                     writer.Write(F[n].selected);
-                    writer.Write((double)F[n].tooldiameter);
-                    writer.Write((double)F[n].tool_feed);
+                    writer.Write(F[n].tooldiameter);
+                    writer.Write(F[n].tool_feed);
                     writer.Write(F[n].tool_d_compensate);
-                    writer.Write((double)F[n].depth);
-                    writer.Write((double)F[n].depth_pass);
+                    writer.Write(F[n].depth);
+                    writer.Write(F[n].depth_pass);
                     writer.Write(F[n].figure);
                     // The point count comes first, then all X values, then all Y values. Each is
                     // divided by 1000 and written as a double.
@@ -427,14 +427,14 @@ namespace vector_cnc
                         writer.Write(dummy);
                     }
 
-                    writer.Write((double)F[n].radius);
-                    writer.Write((double)F[n].start_angle);
-                    writer.Write((double)F[n].end_angle);
+                    writer.Write(F[n].radius);
+                    writer.Write(F[n].start_angle);
+                    writer.Write(F[n].end_angle);
 
-                    writer.Write((double)F[n].x_centre);
-                    writer.Write((double)F[n].y_centre);
-                    writer.Write((double)F[n].x_size);
-                    writer.Write((double)F[n].y_size);
+                    writer.Write(F[n].x_centre);
+                    writer.Write(F[n].y_centre);
+                    writer.Write(F[n].x_size);
+                    writer.Write(F[n].y_size);
 
 
                 }

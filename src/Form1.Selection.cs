@@ -374,8 +374,8 @@ namespace vector_cnc
                 if (fig.figs == null) continue;
                 foreach (var p in fig.figs)
                 {
-                    double wx = (double)p.X / 1000.0;
-                    double wy = (double)p.Y / 1000.0;
+                    double wx = p.X / 1000.0;
+                    double wy = p.Y / 1000.0;
 
                     if (wx < minWorldX) minWorldX = wx;
                     if (wx > maxWorldX) maxWorldX = wx;
@@ -694,8 +694,8 @@ namespace vector_cnc
                 if (fig.figs == null || fig.figs.Length == 0) continue;
                 foreach (var p in fig.figs)
                 {
-                    double wx = (double)p.X / 1000.0;
-                    double wy = (double)p.Y / 1000.0;
+                    double wx = p.X / 1000.0;
+                    double wy = p.Y / 1000.0;
 
                     if (wx < minWorldX) minWorldX = wx;
                     if (wy < minWorldY) minWorldY = wy;

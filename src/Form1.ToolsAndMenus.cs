@@ -454,7 +454,7 @@ namespace vector_cnc
             {
                 if (frm.ShowDialog(this) == DialogResult.OK)
                 {
-                    double toolD = (double)frm.FtoolD;
+                    double toolD = frm.FtoolD;
                     // The dialog value is in mm and coordinates in 1e-3 mm, so a 4 mm entry is
                     // passed as 4000.
                     paths = generate_ofset_path(F[idx], toolD * 1000.0, frm.flag);
@@ -667,10 +667,10 @@ namespace vector_cnc
                 if (frm.ShowDialog(this) == DialogResult.OK)
                 {
                     SaveStateForUndo();
-                    // The dialog values are cast straight into the integer coordinate space with
-                    // no scaling by 1000, unlike the pivot and file paths.
-                    hoverFigure.figs[hover_point].X = (int)frm.pform_x;
-                    hoverFigure.figs[hover_point].Y = (int)frm.pform_y;
+                    // The dialog values go straight into the integer coordinate space with no
+                    // scaling by 1000, unlike the pivot and file paths.
+                    hoverFigure.figs[hover_point].X = frm.pform_x;
+                    hoverFigure.figs[hover_point].Y = frm.pform_y;
                     pictureBox1.Invalidate();
                 }
             }
