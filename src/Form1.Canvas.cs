@@ -527,11 +527,6 @@ namespace vector_cnc
 
                 var midpoint = new PointF((p1.X + p2.X) / 2f, (p1.Y + p2.Y) / 2f);
 
-                float t = 0.5f;
-                int r = (int)(startColor.R + (endColor.R - startColor.R) * t);
-                int gCol = (int)(startColor.G + (endColor.G - startColor.G) * t);
-                int b = (int)(startColor.B + (endColor.B - startColor.B) * t);
-                Color color = Color.FromArgb(r, gCol, b);
 
                 using (var pen1 = new Pen(startColor, 2 / scale))
                 {
@@ -674,7 +669,6 @@ namespace vector_cnc
 
             var font = new Font("Arial", 8);
             var darkPen = Pens.White;
-            var orangePen = Pens.Green;
 
 
             // Znaczniki mm na górnej linijce

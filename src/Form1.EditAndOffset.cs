@@ -632,13 +632,7 @@ namespace vector_cnc
             var path = new List<ClipperLib.IntPoint>(source.figs.Length);
             foreach (Point p in source.figs)
             {
-                // p.X,p.Y are stored in 1e-3 mm ints
-                // Convert to mm for internal processing, then scale for Clipper
-                double xMm = p.X / 1000.0;
-                double yMm = p.Y / 1000.0;
-                // Dividing by 1000 and then multiplying by 1000 gives the stored integer back, so
-                // Clipper works in 1e-3 mm.
-                path.Add(new ClipperLib.IntPoint((long)Math.Round(xMm * 1000.0), (long)Math.Round(yMm * 1000.0)));
+                path.Add(new ClipperLib.IntPoint(p.X, p.Y));
             }
             // ensure path closed (first == last)
             if (path.Count > 0)
@@ -672,11 +666,9 @@ namespace vector_cnc
                 if (pathCopy.Count > 1 && pathCopy[0].X == pathCopy[pathCopy.Count - 1].X && pathCopy[0].Y == pathCopy[pathCopy.Count - 1].Y)
                     pathCopy.RemoveAt(pathCopy.Count - 1);
 
-                // Convert Clipper integer points back to Point (mm ints then* 1000)
+                // Convert Clipper integer points back to Point (both in 1e-3 mm)
                 var pointsList = pathCopy
-                    .Select(ip => new System.Drawing.Point(
-                        (int)Math.Round(ip.X / 1000.0 * 1000.0, MidpointRounding.AwayFromZero),
-                        (int)Math.Round(ip.Y / 1000.0 * 1000.0, MidpointRounding.AwayFromZero)))
+                    .Select(ip => new System.Drawing.Point((int)ip.X, (int)ip.Y))
                     .ToList();
 
                 if (pointsList.Count > 0)
@@ -750,8 +742,7 @@ namespace vector_cnc
                 MessageBox.Show("Select a figure first.");
                 return;
             }
-            int tool_d_compensate = 4;
-            using (var tool = new Tool_D_comp_From(tool_d_compensate))
+            using (var tool = new Tool_D_comp_From(4))
             {
                 if (tool.ShowDialog(this) == DialogResult.OK)
                 {
@@ -890,7 +881,6 @@ namespace vector_cnc
                     do
                     {
                         Point s = new Point();
-                        p = new ClipperLib.IntPoint();
                         p = ofsets[n][m];
                         s.X = (int)p.X;
                         s.Y = (int)p.Y;
@@ -901,8 +891,7 @@ namespace vector_cnc
                     /// insert copy last point at begining //close isle counter
                     if (newlist[0] != newlist[(newlist.Count - 1)])
                     {
-                        Point last_s = new Point();
-                        last_s = newlist[(newlist.Count - 1)];
+                        Point last_s = newlist[(newlist.Count - 1)];
                         newlist.Insert(0, last_s);
                     }
 
@@ -913,7 +902,6 @@ namespace vector_cnc
                 return result;
             }
             //start point of toolpath is firstx last y
-            p = new ClipperLib.IntPoint();
             p = ofsets[0][0];
             double Xmin = p.X;
             int pointer = 0;
@@ -925,7 +913,6 @@ namespace vector_cnc
                 do
                 {
 
-                    p = new ClipperLib.IntPoint();
                     p = ofsets[n][m];
                     if (Xmin > p.X)
                     {
@@ -945,7 +932,6 @@ namespace vector_cnc
             do
             {
                 Point s = new Point();
-                p = new ClipperLib.IntPoint();
                 p = ofsets[pointer][m];
                 s.X = (int)p.X;
                 s.Y = (int)p.Y;
@@ -956,10 +942,9 @@ namespace vector_cnc
             /// insert copy last point at begining //close isle counter
             if (newlist[0] != newlist[(newlist.Count - 1)])
             {
-                Point last_s = new Point();
                 // For an open source figure the ring is built by repeating its last point at the
                 // front, giving it the same first and last point.
-                last_s = newlist[(newlist.Count - 1)];
+                Point last_s = newlist[(newlist.Count - 1)];
                 newlist.Insert(0, last_s);
             }
             //outside

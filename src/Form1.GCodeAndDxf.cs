@@ -805,8 +805,7 @@ namespace vector_cnc
             // Converts from point units to millimetres, so the distance is in mm.
             double dx = (b.X - a.X) / 1000.0;
             double dy = (b.Y - a.Y) / 1000.0;
-            double dist = Math.Sqrt(dx * dx + dy * dy);
-            return dist;
+            return Math.Sqrt(dx * dx + dy * dy);
         }
 
         /// <summary>

@@ -256,7 +256,7 @@ namespace vector_cnc
             string s_line = line.Substring(pos + 1, i - pos - 1);
             float result = 0;
             double d_result;
-            bool is_float_ok = float.TryParse(s_line, out result);
+            float.TryParse(s_line, out result);
             if (deli)
             {
                 // With deli set the integer is scaled by 10^deli_value. For example, "-2500" with
@@ -294,9 +294,9 @@ namespace vector_cnc
 
                     string tmp_s;
                     int commad_index;
-                    int i = 0, j, x, comma_index;
+                    int i = 0, x, comma_index;
                     float tmp_f;
-                    bool is_it_int, next_line;
+                    bool is_it_int;
 
                     int current_aperture = 0;
                     List<Aperture> aperturis = new List<Aperture>();
@@ -901,7 +901,6 @@ namespace vector_cnc
                                 {
                                     y_current = (drl_inc_abs ? y_current : 0) + return_value_from_string_dril(lines[i], commad_index);
                                 }
-                                Figure fig5 = new Figure();
                                 switch (drl_holes_import)
                                 {
                                     case 1:
@@ -923,8 +922,6 @@ namespace vector_cnc
                                         draw_circle(x_current, y_current, res_drill[current_size], 0, 360);
                                         break;
                                     case 3:
-                                        fig5 = new Figure();
-
                                         // calculate real  drill diameter
                                         double final_drill_diam = res_drill[current_size] - drl_tool_diam / 2;
                                         // When the tool is as wide as the hole or wider, a single
@@ -1011,7 +1008,7 @@ namespace vector_cnc
             }
             float result = 0;
             double new_d_result = 0;
-            bool is_float_ok = float.TryParse(s_line, out result);
+            float.TryParse(s_line, out result);
             new_d_result = result;
             // The inch factor is the single-precision value of 25.4, so it is applied before
             // dividing by the decimal scale.
@@ -1056,7 +1053,7 @@ namespace vector_cnc
             string s_line = line.Substring(pos + 1, i - pos - 1);
             float result = 0;
             double d_result = 0;
-            bool is_float_ok = float.TryParse(s_line, out result);
+            float.TryParse(s_line, out result);
             if (deli)
             {
                 // deli divides by 1000, turning thousandths into units.

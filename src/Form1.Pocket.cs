@@ -184,7 +184,6 @@ namespace vector_cnc
             List<ClipperLib.IntPoint> listTelo = new List<ClipperLib.IntPoint>(inarray.Count);
             ClipperLib.IntPoint im_pLo = new ClipperLib.IntPoint();
             List<List<ClipperLib.IntPoint>> Result1 = new List<List<ClipperLib.IntPoint>>();
-            Result = new List<List<System.Drawing.Point>>();
             List<System.Drawing.Point> obek1 = new List<System.Drawing.Point>();
             Result = new List<List<System.Drawing.Point>>();
             cotr1 = 0;
@@ -223,7 +222,6 @@ namespace vector_cnc
                 do
                 {
                     System.Drawing.Point im_pLoa = new System.Drawing.Point();
-                    im_pLo = new ClipperLib.IntPoint();
                     im_pLo = Result1[cotr1][cotr2];
                     im_pLoa.X = (int)im_pLo.X;
                     im_pLoa.Y = (int)im_pLo.Y;
@@ -234,9 +232,7 @@ namespace vector_cnc
                 // ako fguri poligonite ne sa zatvoreni (Clipper biblioteka vrakia w ne-zatvoreni figuri.. // problem na bibliotekata
                 if (obek1[0] != obek1[obek1.Count - 1])
                 {
-                    System.Drawing.Point im_pLob = new System.Drawing.Point();
-                    im_pLob = obek1[obek1.Count - 1];
-                    obek1.Insert(0, im_pLob);
+                    obek1.Insert(0, obek1[obek1.Count - 1]);
                 }
                 Result.Add(obek1);
                 cotr1++;
@@ -300,7 +296,6 @@ namespace vector_cnc
             List<ClipperLib.IntPoint> listTelo1 = new List<ClipperLib.IntPoint>();
             List<ClipperLib.IntPoint> listTelo2 = new List<ClipperLib.IntPoint>();
             ClipperLib.IntPoint imp1 = new ClipperLib.IntPoint();
-            imp1 = new ClipperLib.IntPoint();
             int cotr1 = 0;
             do
             {

@@ -58,7 +58,7 @@ namespace vector_cnc
                     {
                         for (int n = 0; n < F.Count; n++)
                         {
-                            double _feedZ,_feedXY;
+                            double _feedZ;
                             double depth_pass;
                             // A zero pass depth means the whole depth is cut in one pass.
                             if (F[n].depth_pass != 0) depth_pass = F[n].depth_pass;
@@ -392,7 +392,6 @@ namespace vector_cnc
             {
                 File.Delete(fName);
             }
-            double dummy;
             // CreateNew would throw if the file still existed, which is why it is deleted just
             // above.
             BinaryWriter writer = new BinaryWriter(File.Open(fName, FileMode.CreateNew, FileAccess.Write));
@@ -414,17 +413,14 @@ namespace vector_cnc
                     writer.Write(F[n].figure);
                     // The point count comes first, then all X values, then all Y values. Each is
                     // divided by 1000 and written as a double.
-                    int arrLen = F[n].figs.Length;
-                    writer.Write(arrLen);
+                    writer.Write(F[n].figs.Length);
                     for (int j = 0; j < F[n].figs.Length; j++)
                     {
-                        dummy = F[n].figs[j].X; dummy /= 1000.00d;
-                        writer.Write(dummy);
+                        writer.Write(F[n].figs[j].X / 1000.0);
                     }
                     for (int j = 0; j < F[n].figs.Length; j++)
                     {
-                        dummy = F[n].figs[j].Y; dummy /= 1000.00d;
-                        writer.Write(dummy);
+                        writer.Write(F[n].figs[j].Y / 1000.0);
                     }
 
                     writer.Write(F[n].radius);

@@ -879,8 +879,7 @@ namespace vector_cnc
         {
             float dx = p2.X - p1.X;
             float dy = p2.Y - p1.Y;
-            double d2 = dx * dx + dy * dy;
-            return d2;
+            return dx * dx + dy * dy;
         }
 
         void CombineTwoSelectedFigures()

@@ -449,8 +449,7 @@ namespace vector_cnc
                 return;
             }
 
-            int defaultToolD = 4;
-            using (Tool_D_comp_From frm = new Tool_D_comp_From(defaultToolD))
+            using (Tool_D_comp_From frm = new Tool_D_comp_From(4))
             {
                 if (frm.ShowDialog(this) == DialogResult.OK)
                 {
