@@ -668,7 +668,7 @@ namespace vector_cnc
                 if (scale * step >= 40) { rulerStep = step; break; }
 
             var font = new Font("Arial", 8);
-            var darkPen = Pens.White;
+            var tickPen = Pens.White;
 
 
             // Znaczniki mm na górnej linijce
@@ -679,31 +679,31 @@ namespace vector_cnc
             float bottomMm = (client.Height - offset.Y) / scale;
             float mmx = (float)Math.Floor(leftMm / rulerStep) * rulerStep;
             float mmy = (float)Math.Floor(topMm / rulerStep) * rulerStep;
-            string yCheck = "0";
+            string labelFormat = "0";
             for (float x = mmx; x <= rightMm; x += rulerStep)
             {
                 float xScreen = offset.X + x * scale;
-                g.DrawLine(darkPen, xScreen, 0, xScreen, rulerSize.Height);
-                if (rulerStep == 0.1f)    yCheck = "0.0";
-                else    yCheck = "0";
+                g.DrawLine(tickPen, xScreen, 0, xScreen, rulerSize.Height);
+                if (rulerStep == 0.1f)    labelFormat = "0.0";
+                else    labelFormat = "0";
                 // When no step reaches 40 pixels, ticks are drawn without labels to avoid
                 // overlapping text.
                 if (scale * rulerStep >= 40)
                 {
-                    g.DrawString(x.ToString(yCheck), font, Brushes.White, xScreen + 2, 2);
+                    g.DrawString(x.ToString(labelFormat), font, Brushes.White, xScreen + 2, 2);
                 }
                     
             }
 
             // Znaczniki mm na bokach linijce
-            yCheck = "0";
+            labelFormat = "0";
             for (float y = mmy; y <= bottomMm; y += rulerStep)
             {
                 float yScreen = offset.Y + y * scale;
-                if (rulerStep == 0.1f)     yCheck = "0.0";    else   yCheck = "0";
-                g.DrawLine(darkPen, 0, yScreen, rulerSize.Width, yScreen);
+                if (rulerStep == 0.1f)     labelFormat = "0.0";    else   labelFormat = "0";
+                g.DrawLine(tickPen, 0, yScreen, rulerSize.Width, yScreen);
                 if (scale * rulerStep >= 40)
-                    g.DrawString(y.ToString(yCheck), font, Brushes.White, 2, yScreen + 2);
+                    g.DrawString(y.ToString(labelFormat), font, Brushes.White, 2, yScreen + 2);
             }
 
             // Markeri linijki na aktualnej pozycji myszy

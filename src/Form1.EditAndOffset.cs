@@ -361,8 +361,8 @@ namespace vector_cnc
             // Define colors (solid and transparent quadrants alternate)
             using (Brush solidGreen = new SolidBrush(Color.FromArgb(220, Color.Green)))
             using (Brush transGreen = new SolidBrush(Color.FromArgb(100, Color.Green)))
-            using (Brush solidOrange = new SolidBrush(Color.FromArgb(220, Color.Green)))
-            using (Brush transOrange = new SolidBrush(Color.FromArgb(100, Color.Green)))
+            using (Brush solidGreenD = new SolidBrush(Color.FromArgb(220, Color.Green)))
+            using (Brush transGreenD = new SolidBrush(Color.FromArgb(100, Color.Green)))
             using (Pen circlePen = new Pen(Color.DarkGreen, 1f))
             {
                 // FillPie uses screen coordinates (Y down), angles run clockwise from the positive X axis.
@@ -374,10 +374,10 @@ namespace vector_cnc
                 g.FillPie(transGreen, Rectangle.Round(targetRect), 90, 90);
 
                 // 3. Draw 180 to 270 degrees quadrant (solid)
-                g.FillPie(solidOrange, Rectangle.Round(targetRect), 180, 90);
+                g.FillPie(solidGreenD, Rectangle.Round(targetRect), 180, 90);
 
                 // 4. Draw 270 to 360 degrees quadrant (transparent)
-                g.FillPie(transOrange, Rectangle.Round(targetRect), 270, 90);
+                g.FillPie(transGreenD, Rectangle.Round(targetRect), 270, 90);
 
                 // 5. Draw surrounding circle outline
                 g.DrawEllipse(circlePen, targetRect);

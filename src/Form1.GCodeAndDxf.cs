@@ -543,7 +543,7 @@ namespace vector_cnc
             // first depth does not open an empty figure.
             double last_Z = 0.5;
             int index;
-            bool z_found; //  variable to say if a coordinate was found
+            bool axis_found; //  variable to say if a coordinate was found
       
             OpenFileDialog dlg = new OpenFileDialog();
             dlg.Filter = "G code|*.*";
@@ -567,9 +567,9 @@ namespace vector_cnc
                                   line.Contains("G 01") || line.Contains("G0") || line.Contains("G00") ||
                                   line.Contains("G 0") || line.Contains("G 00"))
                         {
-                            // Despite its name, z_found is true when X, Y or Z was read from the
+                            // axis_found is true when X, Y or Z was read from the
                             // line.
-                            z_found = false;
+                            axis_found = false;
                             index = line.IndexOf("X");
 
                             if (index >= 0)
@@ -578,7 +578,7 @@ namespace vector_cnc
                                     // An axis that is missing keeps its last value, as modal
                                     // G-code does.
                                     X = this.value_asc;
-                                    z_found = true;
+                                    axis_found = true;
                                 }
 
                             index = line.IndexOf("Y");
@@ -586,7 +586,7 @@ namespace vector_cnc
                                 if (get_value_ascii(index + 1, line))
                                 {
                                     Y = this.value_asc;
-                                    z_found = true;
+                                    axis_found = true;
                                 }
 
                             index = line.IndexOf("Z");
@@ -594,13 +594,13 @@ namespace vector_cnc
                                 if (get_value_ascii(index + 1, line))
                                 {
                                     Z = this.value_asc;
-                                    z_found = true;
+                                    axis_found = true;
                                     if (count_Z == 0)
                                         last_Z = Z;
                                     count_Z = 1;
                                     
                                 }
-                             if(z_found)
+                             if(axis_found)
                             {
                                 if (count_Z == 1)
                                 {

@@ -294,7 +294,7 @@ namespace vector_cnc
 
                     string tmp_s;
                     int commad_index;
-                    int i = 0, x, comma_index;
+                    int i = 0, x, char_index;
                     float tmp_f;
                     bool is_it_int;
 
@@ -353,10 +353,10 @@ namespace vector_cnc
                                         tmp_apertura.x = tmp_apertura.figura == "C" ? tmp_f / 2 : tmp_f;
 
                                         // select y
-                                        comma_index = lines[i].IndexOf("*");
-                                        if (comma_index != -1)
+                                        char_index = lines[i].IndexOf("*");
+                                        if (char_index != -1)
                                         {
-                                            tmp_s = lines[i].Substring(x + 1, comma_index - x - 1);
+                                            tmp_s = lines[i].Substring(x + 1, char_index - x - 1);
                                             is_it_int = float.TryParse(tmp_s, out tmp_f);
                                             if (gerb_inch) tmp_f = (float)(tmp_f * 25.4);
                                             tmp_apertura.y = tmp_f;
@@ -364,10 +364,10 @@ namespace vector_cnc
                                     }
                                     else
                                     {
-                                        comma_index = lines[i].IndexOf("*");
-                                        if (comma_index != -1)
+                                        char_index = lines[i].IndexOf("*");
+                                        if (char_index != -1)
                                         {
-                                            tmp_s = lines[i].Substring(commad_index + 1, comma_index - commad_index - 1);
+                                            tmp_s = lines[i].Substring(commad_index + 1, char_index - commad_index - 1);
                                             is_it_int = float.TryParse(tmp_s, out tmp_f);
                                             if (gerb_inch) tmp_f = (float)(tmp_f * 25.4);
                                             // A size with no X part is stored halved, so a circle
@@ -443,11 +443,11 @@ namespace vector_cnc
                             // already held.
                             if (lines[i].Substring(0, 1) == "D")
                             {
-                                comma_index = lines[i].IndexOf("*");
-                                if (comma_index != -1)
+                                char_index = lines[i].IndexOf("*");
+                                if (char_index != -1)
                                 {
                                     // find the D code
-                                    tmp_s = lines[i].Substring(1, comma_index - 1);
+                                    tmp_s = lines[i].Substring(1, char_index - 1);
                                     is_it_int = int.TryParse(tmp_s, out x);
                                     // If the code does not parse, x keeps the value TryParse set
                                     // on failure, which is 0, so nothing is selected or flashed.
@@ -491,34 +491,34 @@ namespace vector_cnc
                                     // for it.
                                     if (tmp_s == "D02")
                                     {
-                                        comma_index = lines[i].IndexOf("X");
-                                        if (comma_index != -1)
+                                        char_index = lines[i].IndexOf("X");
+                                        if (char_index != -1)
                                         {
                                             // Coordinates use the decimal count set in the Gerber
                                             // settings. For example, with gerb_dec_val = 4,
                                             // "X125000" reads as 12.5, and inch files are then
                                             // multiplied by 25.4 to give mm.
-                                            x_position = return_value_from_string(lines[i], comma_index, true, gerb_dec_val, gerb_inch);
+                                            x_position = return_value_from_string(lines[i], char_index, true, gerb_dec_val, gerb_inch);
                                         }
-                                        comma_index = lines[i].IndexOf("Y");
-                                        if (comma_index != -1)
+                                        char_index = lines[i].IndexOf("Y");
+                                        if (char_index != -1)
                                         {
-                                            y_position = return_value_from_string(lines[i], comma_index, true, gerb_dec_val, gerb_inch);
+                                            y_position = return_value_from_string(lines[i], char_index, true, gerb_dec_val, gerb_inch);
                                         }
                                     }
 
                                     // flash new x,y position
                                     if (tmp_s == "D03")
                                     {
-                                        comma_index = lines[i].IndexOf("X");
-                                        if (comma_index != -1)
+                                        char_index = lines[i].IndexOf("X");
+                                        if (char_index != -1)
                                         {
-                                            x_position = return_value_from_string(lines[i], comma_index, true, gerb_dec_val, gerb_inch);
+                                            x_position = return_value_from_string(lines[i], char_index, true, gerb_dec_val, gerb_inch);
                                         }
-                                        comma_index = lines[i].IndexOf("Y");
-                                        if (comma_index != -1)
+                                        char_index = lines[i].IndexOf("Y");
+                                        if (char_index != -1)
                                         {
-                                            y_position = return_value_from_string(lines[i], comma_index, true, gerb_dec_val, gerb_inch);
+                                            y_position = return_value_from_string(lines[i], char_index, true, gerb_dec_val, gerb_inch);
                                         }
                                         // flash
                                         plot_apertura(current_aperture, aperturis, x_position, y_position);
@@ -534,15 +534,15 @@ namespace vector_cnc
                                         float old_x_position = x_position;
                                         float old_y_position = y_position;
 
-                                        comma_index = lines[i].IndexOf("X");
-                                        if (comma_index != -1)
+                                        char_index = lines[i].IndexOf("X");
+                                        if (char_index != -1)
                                         {
-                                            x_position = return_value_from_string(lines[i], comma_index, true, gerb_dec_val, gerb_inch);
+                                            x_position = return_value_from_string(lines[i], char_index, true, gerb_dec_val, gerb_inch);
                                         }
-                                        comma_index = lines[i].IndexOf("Y");
-                                        if (comma_index != -1)
+                                        char_index = lines[i].IndexOf("Y");
+                                        if (char_index != -1)
                                         {
-                                            y_position = return_value_from_string(lines[i], comma_index, true, gerb_dec_val, gerb_inch);
+                                            y_position = return_value_from_string(lines[i], char_index, true, gerb_dec_val, gerb_inch);
                                         }
 
                                         float new_x_position = x_position;
@@ -827,7 +827,7 @@ namespace vector_cnc
                     sfile.Close();
 
                     string tmp_s;
-                    int commad_index;
+                    int char_index;
 
                     i = 0;
                     do
@@ -843,10 +843,10 @@ namespace vector_cnc
                                 z = (int)return_value_from_string_nomer(lines[i], 0, false);
                                 if (z != 0)
                                 {
-                                    commad_index = lines[i].IndexOf("C");
-                                    if (commad_index != -1)
+                                    char_index = lines[i].IndexOf("C");
+                                    if (char_index != -1)
                                     {
-                                        tmp_s = lines[i].Substring(commad_index + 1, lines[i].Length - commad_index - 1);
+                                        tmp_s = lines[i].Substring(char_index + 1, lines[i].Length - char_index - 1);
                                         // The diameter after C is stored as a radius in mm. Tools
                                         // are kept in the order they are listed, and a failed
                                         // parse adds 0.
@@ -891,15 +891,15 @@ namespace vector_cnc
                                 // X and Y are modal, so a line giving only one axis keeps the
                                 // other from the previous hole. With drl_inc_abs each coordinate
                                 // given is added to the current one.
-                                commad_index = lines[i].IndexOf("X");
-                                if (commad_index != -1)
+                                char_index = lines[i].IndexOf("X");
+                                if (char_index != -1)
                                 {
-                                    x_current = (drl_inc_abs ? x_current : 0) + return_value_from_string_dril(lines[i], commad_index);
+                                    x_current = (drl_inc_abs ? x_current : 0) + return_value_from_string_dril(lines[i], char_index);
                                 }
-                                commad_index = lines[i].IndexOf("Y");
-                                if (commad_index != -1)
+                                char_index = lines[i].IndexOf("Y");
+                                if (char_index != -1)
                                 {
-                                    y_current = (drl_inc_abs ? y_current : 0) + return_value_from_string_dril(lines[i], commad_index);
+                                    y_current = (drl_inc_abs ? y_current : 0) + return_value_from_string_dril(lines[i], char_index);
                                 }
                                 switch (drl_holes_import)
                                 {

@@ -78,7 +78,7 @@ namespace vector_cnc
         /// Returns true only when both paths are closed (first point equals last) and Clipper finds
         /// a non-empty intersection. An empty or open path always gives false.
         /// </summary>
-        private bool if_two_poligons_are_overlaping(List<Point> obj1List, List<Point> obj2List)
+        private bool if_two_polygons_are_overlapping(List<Point> obj1List, List<Point> obj2List)
         {
             if (obj1List.Count == 0 || obj2List.Count == 0)
                 return false;
@@ -122,9 +122,9 @@ namespace vector_cnc
         }
         /// <summary>
         /// Computes obj2 minus obj1. An empty result means obj2 lies entirely inside obj1, so true
-        /// here means "obj1 contains obj2", not a comparison of areas.
+        /// here means "obj1 contains obj2".
         /// </summary>
-        private bool is_object1_bigger_than_object2(List<Point> obj1List, List<Point> obj2List)
+        private bool object1_contains_object2(List<Point> obj1List, List<Point> obj2List)
         {
             if (obj1List.Count == 0 || obj2List.Count == 0)
                 return false;
@@ -284,7 +284,7 @@ namespace vector_cnc
         /// obj1 minus obj2 and par 0 is obj2 minus obj1. Both inputs must be closed, or res stays
         /// empty.
         /// </summary>
-        private void dfifference_two_objects(List<System.Drawing.Point> obj1, List<System.Drawing.Point> obj2, out List<List<System.Drawing.Point>> res, int par, int par1)
+        private void difference_two_objects(List<System.Drawing.Point> obj1, List<System.Drawing.Point> obj2, out List<List<System.Drawing.Point>> res, int par, int par1)
         {
             res = new List<List<System.Drawing.Point>>();
             if (obj1.Count == 0)
@@ -428,7 +428,7 @@ namespace vector_cnc
             } while (cotr < source.figs.Length);// kopiram inp figura - end
             List<int> selFigList = new List<int>();
             cotr = 0;
-            bool ida;
+            bool contains;
             int cnt_fig, selF;
             int matchIndexList;
             // Builds the list of figures to ignore. A figure is ignored when it does not overlap
@@ -448,11 +448,11 @@ namespace vector_cnc
                         cotr1++;
                     } while (cotr1 < F[cotr].figs.Length);
                     // check if two polygons are ovelaping
-                    if (if_two_poligons_are_overlaping(objToTest, obj1List))
+                    if (if_two_polygons_are_overlapping(objToTest, obj1List))
                     {
-                        // test if one is biger than other
-                        ida = is_object1_bigger_than_object2(objToTest, obj1List);
-                        if (!ida)
+                        // test if one contains the other
+                        contains = object1_contains_object2(objToTest, obj1List);
+                        if (!contains)
                             selFigList.Add(cotr);
                     }
                     else
@@ -538,15 +538,15 @@ namespace vector_cnc
                         matchIndexList = 0;
                         do
                         {
-                            if (if_two_poligons_are_overlaping(compleksFigureList1[cotr1], objToTest))
+                            if (if_two_polygons_are_overlapping(compleksFigureList1[cotr1], objToTest))
                             {
                                 // The first call (obstacle minus contour) only checks that the
                                 // obstacle is not wholly covered by the contour. The second call
                                 // (contour minus obstacle) gives the shape that is actually kept.
-                                dfifference_two_objects(compleksFigureList1[cotr1], objToTest, out Result, 1, 0);
+                                difference_two_objects(compleksFigureList1[cotr1], objToTest, out Result, 1, 0);
                                 if (Result.Count != 0)
                                 {
-                                    dfifference_two_objects(compleksFigureList1[cotr1], objToTest, out Result, 0, 0);
+                                    difference_two_objects(compleksFigureList1[cotr1], objToTest, out Result, 0, 0);
                                     if (Result.Count != 0)
                                     {
                                         figure_add(Result, selected_figura);

@@ -536,7 +536,7 @@ namespace vector_cnc
                         // Squared distances compare the same way as real distances. hover_point
                         // ends up as the vertex of the nearest segment that is closer to the
                         // cursor.
-                        if(point_dtstance(wpos,pts[i])>point_dtstance(wpos, pts[i+1]))
+                        if(squared_distance(wpos,pts[i])>squared_distance(wpos, pts[i+1]))
                         {
                             hover_point = i+1;
                             hover_point1 = i;
@@ -875,7 +875,7 @@ namespace vector_cnc
         /// Returns the squared distance, with no square root. For a gap of (3,4) it returns 25, so
         /// callers must compare it with squared limits.
         /// </summary>
-        double point_dtstance(PointF p1, PointF p2)
+        double squared_distance(PointF p1, PointF p2)
         {
             float dx = p2.X - p1.X;
             float dy = p2.Y - p1.Y;
@@ -914,10 +914,10 @@ namespace vector_cnc
 
             // The Point values convert to PointF here, so these squared distances are in stored
             // units. A gap of 2000 gives 4,000,000.
-            long dist_start_to_start = (long)point_dtstance(p1[0], p2[0]);
-            long dist_end_to_start = (long)point_dtstance(p1[p1.Length - 1], p2[0]);
-            long dist_start_to_end = (long)point_dtstance(p1[0], p2[p2.Length - 1]);
-            long dist_end_to_end = (long)point_dtstance(p1[p1.Length - 1], p2[p2.Length - 1]);
+            long dist_start_to_start = (long)squared_distance(p1[0], p2[0]);
+            long dist_end_to_start = (long)squared_distance(p1[p1.Length - 1], p2[0]);
+            long dist_start_to_end = (long)squared_distance(p1[0], p2[p2.Length - 1]);
+            long dist_end_to_end = (long)squared_distance(p1[p1.Length - 1], p2[p2.Length - 1]);
 
             long[] dist_arr = { dist_start_to_start, dist_end_to_start, dist_start_to_end, dist_end_to_end };
             // Codes 1 to 4 stand for start-start, end-start, start-end and end-end. On a tie, the
