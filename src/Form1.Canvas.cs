@@ -16,7 +16,7 @@ namespace vector_cnc
             float pencl = 0.6f;
             Pen pn1 = new Pen(Color.Gray, pencl);
 
-            double kk = 0.0;
+            double shade = 0.0;
 
             // Per-figure point-count extremes shown in min_max_pts_lbl; the Int32 sentinels are
             // replaced by the first non-empty figure.
@@ -108,24 +108,24 @@ namespace vector_cnc
                     var minD = F.Min(fig => fig.depth);
                     var maxD = F.Max(fig => fig.depth);
 
-                    if (maxD == minD) kk = 0;
+                    if (maxD == minD) shade = 0;
                     else
                     {
-                        kk = (f.depth - minD) / (maxD - minD);
-                        kk = 1 - kk;
+                        shade = (f.depth - minD) / (maxD - minD);
+                        shade = 1 - shade;
                     }
 
                     if (f.depth == maxD)
                     {
-                        kk = 2;
+                        shade = 2;
                     }
-                    // kk ends up 1.0 for every figure, so the depth shading computed above has no
+                    // shade ends up 1.0 for every figure, so the depth shading computed above has no
                     // effect on the colour passed to GrayFromPercent.
-                    kk = 1.0;
+                    shade = 1.0;
 
                     // Alpha 150 lets overlapping tool paths and the outline underneath show
                     // through.
-                    pn1 = new Pen(Color.FromArgb(150, GrayFromPercent((float)kk)), pencl);
+                    pn1 = new Pen(Color.FromArgb(150, GrayFromPercent((float)shade)), pencl);
                     pn1.StartCap = pn1.EndCap = System.Drawing.Drawing2D.LineCap.Round;  // NoAnchor or Round or Square etc
                     pn1.LineJoin = System.Drawing.Drawing2D.LineJoin.Round;
                 }
@@ -159,7 +159,7 @@ namespace vector_cnc
                             // it is drawn as a dot one tool diameter across.
                             if(f.figs.Length ==2)
                             {
-                                 SolidBrush b1 = new SolidBrush(GrayFromPercent((float)kk));
+                                 SolidBrush b1 = new SolidBrush(GrayFromPercent((float)shade));
                                    float d = pencl;
                                     g.FillEllipse(
                                         b1,
@@ -203,7 +203,7 @@ namespace vector_cnc
                                             }
                                             else
                                                 {
-                                                    SolidBrush b1 = new SolidBrush(GrayFromPercent((float)kk));
+                                                    SolidBrush b1 = new SolidBrush(GrayFromPercent((float)shade));
                                                     float d = pencl;
                                                     g.FillEllipse(
                                                         b1,
@@ -335,7 +335,7 @@ namespace vector_cnc
                     // branch, so their tool dot is drawn here.
                     if (f.figs.Length == 1)
                     {
-                        SolidBrush b = new SolidBrush(GrayFromPercent((float)kk));
+                        SolidBrush b = new SolidBrush(GrayFromPercent((float)shade));
                         float d = pencl;
                         g.FillEllipse(
                             b,

@@ -1115,8 +1115,8 @@ namespace vector_cnc
             {
                 // select objects and calculate rect cadran
 
-                List<Figure> F_return = F.Where(f => f.selected).ToList();
-                foreach (Figure f in F_return)
+                List<Figure> selectedF = F.Where(f => f.selected).ToList();
+                foreach (Figure f in selectedF)
                 {
                     // Figures with no points are left out so they do not affect the bounds.
                     if (f.figs == null) continue;

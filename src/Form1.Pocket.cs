@@ -33,8 +33,8 @@ namespace vector_cnc
             // The undo snapshot is taken before any contour is added, so one undo removes the
             // whole fill.
             SaveStateForUndo();
-            int nalize = 0;
-            int glupotev;
+            int total_rings = 0;
+            int ring_count;
             // Each pass offsets the most recently added contour inward. The loop ends on the first
             // pass that yields no polygon, which happens once the shape has shrunk away.
             do
@@ -42,17 +42,17 @@ namespace vector_cnc
                 // Later passes start from F[F.Count - 1], so when one offset splits into several
                 // polygons, only the last one added is offset further.
                 ofsetList = generate_ofset_path(inputfigure, 0.6, 1);
-                glupotev = ofsetList.Count;
-                if (glupotev > 0)
+                ring_count = ofsetList.Count;
+                if (ring_count > 0)
                 {
-                    nalize += glupotev;
-                    int brff = 0;
+                    total_rings += ring_count;
+                    int ring = 0;
                     do
                     {
                         Figure newFigure = new Figure
                         {
                             selected = false,
-                            figs = ofsetList[brff].ToArray(),
+                            figs = ofsetList[ring].ToArray(),
                             figure = F[selected_figura].figure,
                             tooldiameter = F[selected_figura].tooldiameter,
                             tool_feed = F[selected_figura].tool_feed,
@@ -64,15 +64,15 @@ namespace vector_cnc
                             end_angle = F[selected_figura].end_angle
                         };
                         F.Add(newFigure);
-                        brff++;
-                    } while (brff < glupotev);
+                        ring++;
+                    } while (ring < ring_count);
                     // The next pass starts from the newest figure, so the fill moves inward one
                     // ring at a time.
                     inputfigure = F[F.Count - 1];
                 }
-            } while (glupotev > 0); 
+            } while (ring_count > 0); 
             pictureBox1.Invalidate();
-            MessageBox.Show(string.Format("Created {0} inner contours.", nalize), "Fill");
+            MessageBox.Show(string.Format("Created {0} inner contours.", total_rings), "Fill");
         }
         /// <summary>
         /// Returns true only when both paths are closed (first point equals last) and Clipper finds
@@ -85,28 +85,28 @@ namespace vector_cnc
             if (obj1List[0].X != obj1List[obj1List.Count - 1].X || obj1List[0].Y != obj1List[obj1List.Count - 1].Y ||
                     obj2List[0].X != obj2List[obj2List.Count - 1].X || obj2List[0].Y != obj2List[obj2List.Count - 1].Y)
                 return false;
-            ClipperLib.IntPoint im_pLo = new ClipperLib.IntPoint();
+            ClipperLib.IntPoint int_point = new ClipperLib.IntPoint();
             List<ClipperLib.IntPoint> listTelo1 = new List<ClipperLib.IntPoint>(obj1List.Count);
             List<ClipperLib.IntPoint> listTelo2 = new List<ClipperLib.IntPoint>(obj2List.Count);
-            List<List<ClipperLib.IntPoint>> res000 = new List<List<ClipperLib.IntPoint>>();
+            List<List<ClipperLib.IntPoint>> solution = new List<List<ClipperLib.IntPoint>>();
             int cotr1;
             cotr1 = 0;
             do
             {
-                im_pLo = new ClipperLib.IntPoint();
-                im_pLo.X = obj1List[cotr1].X;
-                im_pLo.Y = obj1List[cotr1].Y;
-                listTelo1.Add(im_pLo);
+                int_point = new ClipperLib.IntPoint();
+                int_point.X = obj1List[cotr1].X;
+                int_point.Y = obj1List[cotr1].Y;
+                listTelo1.Add(int_point);
                 cotr1++;
             }
             while (cotr1 < obj1List.Count);
             cotr1 = 0;
             do
             {
-                im_pLo = new ClipperLib.IntPoint();
-                im_pLo.X = obj2List[cotr1].X;
-                im_pLo.Y = obj2List[cotr1].Y;
-                listTelo2.Add(im_pLo);
+                int_point = new ClipperLib.IntPoint();
+                int_point.X = obj2List[cotr1].X;
+                int_point.Y = obj2List[cotr1].Y;
+                listTelo2.Add(int_point);
                 cotr1++;
             }
             while (cotr1 < obj2List.Count);
@@ -115,8 +115,8 @@ namespace vector_cnc
             cl2.AddPath(listTelo1, ClipperLib.PolyType.ptSubject, true);
             cl2.AddPath(listTelo2, ClipperLib.PolyType.ptClip, true);
             // An empty solution from the intersection is taken as "no overlap".
-            cl2.Execute(ClipperLib.ClipType.ctIntersection, res000);
-            if (res000.Count == 0)
+            cl2.Execute(ClipperLib.ClipType.ctIntersection, solution);
+            if (solution.Count == 0)
                 return false;
             return true;
         }
@@ -131,28 +131,28 @@ namespace vector_cnc
             if (obj1List[0].X != obj1List[obj1List.Count - 1].X || obj1List[0].Y != obj1List[obj1List.Count - 1].Y ||
                     obj2List[0].X != obj2List[obj2List.Count - 1].X || obj2List[0].Y != obj2List[obj2List.Count - 1].Y)
                 return false;
-            ClipperLib.IntPoint im_pLo = new ClipperLib.IntPoint();
+            ClipperLib.IntPoint int_point = new ClipperLib.IntPoint();
             List<ClipperLib.IntPoint> listTelo1 = new List<ClipperLib.IntPoint>(obj1List.Count);
             List<ClipperLib.IntPoint> listTelo2 = new List<ClipperLib.IntPoint>(obj2List.Count);
-            List<List<ClipperLib.IntPoint>> res000 = new List<List<ClipperLib.IntPoint>>();
+            List<List<ClipperLib.IntPoint>> solution = new List<List<ClipperLib.IntPoint>>();
             int cotr1;
             cotr1 = 0;
             do
             {
-                im_pLo = new ClipperLib.IntPoint();
-                im_pLo.X = obj1List[cotr1].X;
-                im_pLo.Y = obj1List[cotr1].Y;
-                listTelo1.Add(im_pLo);
+                int_point = new ClipperLib.IntPoint();
+                int_point.X = obj1List[cotr1].X;
+                int_point.Y = obj1List[cotr1].Y;
+                listTelo1.Add(int_point);
                 cotr1++;
             }
             while (cotr1 < obj1List.Count);
             cotr1 = 0;
             do
             {
-                im_pLo = new ClipperLib.IntPoint();
-                im_pLo.X = obj2List[cotr1].X;
-                im_pLo.Y = obj2List[cotr1].Y;
-                listTelo2.Add(im_pLo);
+                int_point = new ClipperLib.IntPoint();
+                int_point.X = obj2List[cotr1].X;
+                int_point.Y = obj2List[cotr1].Y;
+                listTelo2.Add(int_point);
                 cotr1++;
             }
             while (cotr1 < obj2List.Count);
@@ -163,8 +163,8 @@ namespace vector_cnc
             cl2.AddPath(listTelo2, ClipperLib.PolyType.ptSubject, true);
             // obj1 is the clip and obj2 the subject, so the order of the two AddPath calls decides
             // which polygon is tested for containment.
-            cl2.Execute(ClipperLib.ClipType.ctDifference, res000);
-            if (res000.Count == 0)
+            cl2.Execute(ClipperLib.ClipType.ctDifference, solution);
+            if (solution.Count == 0)
                 return true;
             return false;
         }
@@ -182,17 +182,17 @@ namespace vector_cnc
             // matter here because the corners use square joins.
             ClipperLib.ClipperOffset co = new ClipperLib.ClipperOffset(25, 0);
             List<ClipperLib.IntPoint> listTelo = new List<ClipperLib.IntPoint>(inarray.Count);
-            ClipperLib.IntPoint im_pLo = new ClipperLib.IntPoint();
+            ClipperLib.IntPoint int_point = new ClipperLib.IntPoint();
             List<List<ClipperLib.IntPoint>> Result1 = new List<List<ClipperLib.IntPoint>>();
             List<System.Drawing.Point> obek1 = new List<System.Drawing.Point>();
             Result = new List<List<System.Drawing.Point>>();
             cotr1 = 0;
             do
             {
-                im_pLo = new ClipperLib.IntPoint();
-                im_pLo.X = inarray[cotr1].X;
-                im_pLo.Y = inarray[cotr1].Y;
-                listTelo.Add(im_pLo);
+                int_point = new ClipperLib.IntPoint();
+                int_point.X = inarray[cotr1].X;
+                int_point.Y = inarray[cotr1].Y;
+                listTelo.Add(int_point);
                 cotr1++;
             }
             while (cotr1 < inarray.Count);
@@ -221,11 +221,11 @@ namespace vector_cnc
                 cotr2 = 0;
                 do
                 {
-                    System.Drawing.Point im_pLoa = new System.Drawing.Point();
-                    im_pLo = Result1[cotr1][cotr2];
-                    im_pLoa.X = (int)im_pLo.X;
-                    im_pLoa.Y = (int)im_pLo.Y;
-                    obek1.Add(im_pLoa);
+                    System.Drawing.Point point = new System.Drawing.Point();
+                    int_point = Result1[cotr1][cotr2];
+                    point.X = (int)int_point.X;
+                    point.Y = (int)int_point.Y;
+                    obek1.Add(point);
                     cotr2++;
                 }
                 while (cotr2 < Result1[cotr1].Count);
@@ -604,14 +604,14 @@ namespace vector_cnc
                 return;
             }
             // Old ones are removed from list
-            int[] inda_k = indexArrayFigureToRemove.ToArray();
+            int[] remove_indexes = indexArrayFigureToRemove.ToArray();
             // Removing in descending index order keeps the lower indexes still to be removed
             // pointing at the same figures.
-            Array.Sort(inda_k);
-            cotr = inda_k.Length - 1;
+            Array.Sort(remove_indexes);
+            cotr = remove_indexes.Length - 1;
             do
             {
-                F.RemoveAt(inda_k[cotr]);
+                F.RemoveAt(remove_indexes[cotr]);
                 cotr--;
             } while (cotr >= 0);
             pictureBox1.Invalidate();
@@ -815,18 +815,18 @@ namespace vector_cnc
         private void get_current_aperture_index(System.Collections.Generic.List<Aperture> aprt, int val, out int current_aperture)
         {
             current_aperture = 0;
-            int cotr, nalze;
+            int cotr, found;
             cotr = 0;
-            nalze = 0;
+            found = 0;
             do
             {
                 if (aprt[cotr].index_ap == val)
                 {
                     current_aperture = cotr;
-                    nalze = 1;
+                    found = 1;
                 }
                 cotr++;
-            } while (cotr < aprt.Count && nalze == 0);
+            } while (cotr < aprt.Count && found == 0);
         }
         /// <summary>
         /// Combines F[o1] and F[o2] and replaces both with the resulting figures. It returns false
@@ -838,26 +838,26 @@ namespace vector_cnc
             Point im;
             System.Collections.Generic.List<ClipperLib.IntPoint> listTelo1 = new System.Collections.Generic.List<ClipperLib.IntPoint>(F[o1].figs.Length);
             System.Collections.Generic.List<ClipperLib.IntPoint> listTelo2 = new System.Collections.Generic.List<ClipperLib.IntPoint>(F[o2].figs.Length);
-            ClipperLib.IntPoint im_pLo = new ClipperLib.IntPoint();
-            System.Collections.Generic.List<System.Collections.Generic.List<ClipperLib.IntPoint>> res000 = new System.Collections.Generic.List<System.Collections.Generic.List<ClipperLib.IntPoint>>();
+            ClipperLib.IntPoint int_point = new ClipperLib.IntPoint();
+            System.Collections.Generic.List<System.Collections.Generic.List<ClipperLib.IntPoint>> solution = new System.Collections.Generic.List<System.Collections.Generic.List<ClipperLib.IntPoint>>();
             int cotr1;
             cotr1 = 0;
             do
             {
-                im_pLo = new ClipperLib.IntPoint();
-                im_pLo.X = F[o1].figs[cotr1].X;
-                im_pLo.Y = F[o1].figs[cotr1].Y;
-                listTelo1.Add(im_pLo);
+                int_point = new ClipperLib.IntPoint();
+                int_point.X = F[o1].figs[cotr1].X;
+                int_point.Y = F[o1].figs[cotr1].Y;
+                listTelo1.Add(int_point);
                 cotr1++;
             }
             while (cotr1 < F[o1].figs.Length);
             cotr1 = 0;
             do
             {
-                im_pLo = new ClipperLib.IntPoint();
-                im_pLo.X = F[o2].figs[cotr1].X;
-                im_pLo.Y = F[o2].figs[cotr1].Y;
-                listTelo2.Add(im_pLo);
+                int_point = new ClipperLib.IntPoint();
+                int_point.X = F[o2].figs[cotr1].X;
+                int_point.Y = F[o2].figs[cotr1].Y;
+                listTelo2.Add(int_point);
                 cotr1++;
             }
             while (cotr1 < F[o2].figs.Length);
@@ -867,8 +867,8 @@ namespace vector_cnc
             cl2.AddPath(listTelo2, ClipperLib.PolyType.ptClip, true);
             // This intersection only tests for overlap. Its result is replaced by the operation
             // below.
-            cl2.Execute(ClipperLib.ClipType.ctIntersection, res000);
-            if (res000.Count == 0)
+            cl2.Execute(ClipperLib.ClipType.ctIntersection, solution);
+            if (solution.Count == 0)
                 return false;
             cl2 = new ClipperLib.Clipper();
             // o2 is the subject and o1 the clip, so the difference case removes o1 from o2.
@@ -879,33 +879,33 @@ namespace vector_cnc
             // union (1), difference (2), xor (3) or intersection (4).
             if (parameter == 0)
             {
-                cl2.Execute(ClipperLib.ClipType.ctUnion, res000, ClipperLib.PolyFillType.pftNonZero, ClipperLib.PolyFillType.pftNonZero);
+                cl2.Execute(ClipperLib.ClipType.ctUnion, solution, ClipperLib.PolyFillType.pftNonZero, ClipperLib.PolyFillType.pftNonZero);
             }
             else
             {
                 switch (Form1.poli_union_flag)
                 {
                     case p_union:
-                        cl2.Execute(ClipperLib.ClipType.ctUnion, res000, ClipperLib.PolyFillType.pftNonZero, ClipperLib.PolyFillType.pftNonZero);
+                        cl2.Execute(ClipperLib.ClipType.ctUnion, solution, ClipperLib.PolyFillType.pftNonZero, ClipperLib.PolyFillType.pftNonZero);
                         break;
                     case p_differ:
-                        cl2.Execute(ClipperLib.ClipType.ctDifference, res000, ClipperLib.PolyFillType.pftNonZero, ClipperLib.PolyFillType.pftNonZero);
+                        cl2.Execute(ClipperLib.ClipType.ctDifference, solution, ClipperLib.PolyFillType.pftNonZero, ClipperLib.PolyFillType.pftNonZero);
                         break;
                     case p_intersect:
-                        cl2.Execute(ClipperLib.ClipType.ctIntersection, res000, ClipperLib.PolyFillType.pftNonZero, ClipperLib.PolyFillType.pftNonZero);
+                        cl2.Execute(ClipperLib.ClipType.ctIntersection, solution, ClipperLib.PolyFillType.pftNonZero, ClipperLib.PolyFillType.pftNonZero);
                         break;
                     case p_xor:
-                        cl2.Execute(ClipperLib.ClipType.ctXor, res000, ClipperLib.PolyFillType.pftNonZero, ClipperLib.PolyFillType.pftNonZero);
+                        cl2.Execute(ClipperLib.ClipType.ctXor, solution, ClipperLib.PolyFillType.pftNonZero, ClipperLib.PolyFillType.pftNonZero);
                         break;
                 }
             }
 
-            if (res000.Count == 0)
+            if (solution.Count == 0)
                 return false;
             this.figs_cur = new System.Collections.Generic.List<Point>();
             // A result with several rings becomes polygons unless the caller forced the type with
             // tipoverride.
-            if (res000.Count > 1)
+            if (solution.Count > 1)
             {
                 if (!tipoverride)
                     figtip = Form1.Fpolygon;
@@ -913,18 +913,18 @@ namespace vector_cnc
             cotr = 0;
             do
             {
-                if (res000[cotr].Count != 0)
+                if (solution[cotr].Count != 0)
                 {
                     nizi = 0;
                     do
                     {
-                        im_pLo.X = res000[cotr][nizi].X;
-                        im_pLo.Y = res000[cotr][nizi].Y;
-                        im = new System.Drawing.Point((int)im_pLo.X, (int)im_pLo.Y);
+                        int_point.X = solution[cotr][nizi].X;
+                        int_point.Y = solution[cotr][nizi].Y;
+                        im = new System.Drawing.Point((int)int_point.X, (int)int_point.Y);
                         this.figs_cur.Add(im);
                         nizi++;
                     }
-                    while (nizi < res000[cotr].Count);
+                    while (nizi < solution[cotr].Count);
                     // The first point is appended to close each ring, because Clipper returns
                     // rings without the closing point.
                     im = this.figs_cur[0];
@@ -938,7 +938,7 @@ namespace vector_cnc
                 }
                 cotr++;
             }
-            while (cotr < res000.Count);
+            while (cotr < solution.Count);
             // The new figures were appended after both sources, so o1 and o2 are still valid here.
             // o2 is shifted down when it sat after o1, because removing o1 moves it one place.
             F.RemoveAt(o1);

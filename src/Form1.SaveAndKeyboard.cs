@@ -544,9 +544,9 @@ namespace vector_cnc
                     SaveStateForUndo();
 
                     // Find the coordinates of the first element and add that at the end of the unspecified array
-                    Point ppp = new Point(F[indx].figs[0].X, F[indx].figs[0].Y);
+                    Point first_point = new Point(F[indx].figs[0].X, F[indx].figs[0].Y);
                     List<Point> list = F[indx].figs.ToList();
-                    list.Add(ppp);
+                    list.Add(first_point);
                     // Convert the array back and assign it back to the figs[] 
                     F[indx].figs = list.ToArray();
                 }

@@ -402,9 +402,9 @@ namespace vector_cnc
             this.Text = title + " -> " + fName;
         }
 
-        private void print_message(string mst)
+        private void print_message(string msg)
         {
-            MessageBox.Show(mst, "Important Note", MessageBoxButtons.OK, MessageBoxIcon.Warning, MessageBoxDefaultButton.Button1);
+            MessageBox.Show(msg, "Important Note", MessageBoxButtons.OK, MessageBoxIcon.Warning, MessageBoxDefaultButton.Button1);
         }
         #endregion File
 
