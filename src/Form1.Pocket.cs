@@ -918,9 +918,7 @@ namespace vector_cnc
                     nizi = 0;
                     do
                     {
-                        int_point.X = solution[cotr][nizi].X;
-                        int_point.Y = solution[cotr][nizi].Y;
-                        im = new System.Drawing.Point((int)int_point.X, (int)int_point.Y);
+                        im = new System.Drawing.Point((int)solution[cotr][nizi].X, (int)solution[cotr][nizi].Y);
                         this.figs_cur.Add(im);
                         nizi++;
                     }
